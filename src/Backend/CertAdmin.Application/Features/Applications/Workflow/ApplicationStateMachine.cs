@@ -1,0 +1,5 @@
+using CertAdmin.Domain.Enums;
+
+namespace CertAdmin.Application.Features.Applications.Workflow;
+
+public sealed record ApplicationWorkflowCommandMetadata(int ExpectedWorkflowVersion, Guid ClientOperationId);

@@ -1,0 +1,5 @@
+namespace CertAdmin.Application.Features.Employees;
+
+public sealed record EmployeeRoleAssignmentRoleIds(
+    int AdministratorRoleId,
+    int SicRoleId);

@@ -1,0 +1,14 @@
+using System.ComponentModel.DataAnnotations;
+using CertAdmin.Application.Features.ProductApprovalStatuses;
+using CertAdmin.Application.Features.ApprovalTypes;
+
+namespace CertAdmin.Application.Features.ProductApprovals;
+
+public class ProductApprovalProductGroupDto
+{
+    public int ProductApprovalId { get; set; }
+    public ProductApprovalDto? ProductApproval { get; set; }
+    [Required]
+    public int ProductGroupId { get; set; }
+    public ProductGroupDto? ProductGroup { get; set; } = null!;
+}

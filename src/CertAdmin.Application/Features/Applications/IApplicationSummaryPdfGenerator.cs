@@ -1,0 +1,6 @@
+namespace CertAdmin.Application.Features.Applications;
+
+public interface IApplicationSummaryPdfGenerator
+{
+    ApplicationGeneratedFile Generate(ApplicationSubmissionDetailDto application);
+}

@@ -1,0 +1,10 @@
+namespace CertAdmin.Application.Features.Applications.Processing;
+
+public interface IApplicationInternalWorkflowProcessor
+{
+    Task<WorkflowReconciliationResult> ReconcileAsync(
+        CancellationToken cancellationToken = default);
+
+    Task<WorkflowReminderResult> EmitRemindersAsync(
+        CancellationToken cancellationToken = default);
+}

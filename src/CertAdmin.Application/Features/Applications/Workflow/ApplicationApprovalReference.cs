@@ -1,0 +1,6 @@
+using CertAdmin.Domain.Utility;
+
+namespace CertAdmin.Application.Features.Applications.Workflow;
+
+public sealed record ApplicationApprovalReference(
+    int Id, ApprovalTypeId ApprovalTypeId, int? HolderId);

@@ -1,0 +1,8 @@
+namespace CertAdmin.Application.Features.Applications.Workflow;
+
+public enum ApplicationWorkflowDeadlineFilter
+{
+    Overdue,
+    Today,
+    WithoutDeadline
+}

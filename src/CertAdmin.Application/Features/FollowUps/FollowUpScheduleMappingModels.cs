@@ -1,0 +1,5 @@
+namespace CertAdmin.Application.Features.FollowUps;
+
+public sealed record FollowUpScheduleProduct(
+    int ProductId,
+    IReadOnlyList<int?> ManufacturerIds);

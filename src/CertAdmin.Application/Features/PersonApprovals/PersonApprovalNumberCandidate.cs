@@ -1,0 +1,5 @@
+namespace CertAdmin.Application.Features.PersonApprovals;
+
+public sealed record PersonApprovalNumberCandidate(
+    PersonApprovalNumberCandidateStatus Status,
+    string? Number = null);

@@ -1,0 +1,10 @@
+namespace CertAdmin.Application.Features.ProductApprovals;
+
+public interface IProductApprovalRevisionPortfolioMessageRepository
+{
+    Task<ProductApprovalRevisionPortfolioMessageDto> CreateProductApprovalRevisionPortfolioMessageAsync(
+        int approvalId,
+        string text,
+        RevisionPortfolioQueryScope scope,
+        CancellationToken cancellationToken = default);
+}

@@ -1,0 +1,5 @@
+namespace CertAdmin.Application.Features.ProductApprovals;
+
+public sealed record ProductApprovalCreateMutationResult(
+    ProductApprovalDto ProductApproval,
+    int ApprovalId);

@@ -1,0 +1,12 @@
+using CertAdmin.Domain.Model;
+
+namespace CertAdmin.Application.Features.RevisionChecklists;
+
+public interface IRevisionChecklistDeletionStagingRepository
+{
+    Task<(RevisionChecklist Checklist, bool HasDependentMessages, bool HasInternalMessages, bool HasExternalMessages, IReadOnlyList<string> StorageKeys)?> GetRevisionChecklistDeletionContextAsync(
+        int id,
+        CancellationToken cancellationToken = default);
+
+    void StageDeleteRevisionChecklist(RevisionChecklist checklist);
+}

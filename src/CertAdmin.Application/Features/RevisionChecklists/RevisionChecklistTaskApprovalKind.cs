@@ -1,0 +1,7 @@
+namespace CertAdmin.Application.Features.RevisionChecklists;
+
+public enum RevisionChecklistTaskApprovalKind
+{
+    ProjectLeader = 1,
+    QualityAssurer = 2
+}

@@ -1,0 +1,7 @@
+namespace CertAdmin.Application.Storage;
+
+public enum DocumentMigrationScope
+{
+    All = 0,
+    ApprovalDocuments = 1,
+}

@@ -1,0 +1,9 @@
+namespace CertAdmin.Application.Storage;
+
+public interface IDocumentMigrationOwnershipRepository
+{
+    Task<int> TryMarkMigratedAsync(
+        int documentId,
+        string storageKey,
+        CancellationToken cancellationToken);
+}

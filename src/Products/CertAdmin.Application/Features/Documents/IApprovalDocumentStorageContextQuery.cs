@@ -1,0 +1,6 @@
+namespace CertAdmin.Application.Features.Documents;
+
+public interface IApprovalDocumentStorageContextQuery
+{
+    Task<ApprovalDocumentStorageContext> GetAsync(int approvalId, CancellationToken cancellationToken);
+}

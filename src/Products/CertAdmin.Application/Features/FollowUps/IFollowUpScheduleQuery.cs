@@ -1,0 +1,9 @@
+namespace CertAdmin.Application.Features.FollowUps;
+
+public interface IFollowUpScheduleQuery
+{
+    Task<FollowUpCreateAllState> GetCreateAllStateAsync(
+        int projectManagerId,
+        int year,
+        CancellationToken cancellationToken = default);
+}

@@ -1,0 +1,6 @@
+namespace CertAdmin.Application.Features.Persons;
+
+public interface IPersonCompanyQuery
+{
+    Task<List<PersonForCompanyDto>> GetPersonsForCompanyAsync(int companyId, CancellationToken cancellationToken);
+}

@@ -1,0 +1,6 @@
+namespace CertAdmin.Application.Features.ProductApprovals;
+
+public interface IApprovalDuplicateQuery
+{
+    Task<List<ApprovalDuplicateDto>> GetDuplicatesAsync(int approvalId, CancellationToken cancellationToken);
+}

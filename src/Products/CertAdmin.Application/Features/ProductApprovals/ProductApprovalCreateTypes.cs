@@ -1,0 +1,8 @@
+namespace CertAdmin.Application.Features.Notifications;
+
+public enum ProductCertificateSegment
+{
+    Sanitary,
+    LadderScaffold,
+    Other
+}

@@ -1,0 +1,6 @@
+namespace CertAdmin.Application.Auditing;
+
+public interface ICurrentAuditActorProvider
+{
+    CurrentAuditActor GetCurrentActor();
+}

@@ -1,0 +1,6 @@
+namespace CertAdmin.Application.Common.Messaging;
+
+public interface ICacheInvalidationPublisher
+{
+    Task PublishAllChangedAsync(CancellationToken cancellationToken);
+}

@@ -1,0 +1,8 @@
+namespace CertAdmin.Application.Features.Admin;
+
+public enum DiagnosticsApprovalLookupMode
+{
+    Id = 0,
+    Code = 1,
+    Number = 2
+}

@@ -1,0 +1,17 @@
+namespace CertAdmin.Application.Features.Admin;
+
+public enum IntegrityIssueType
+{
+    DuplicateNobbMasterRows,
+    DuplicateNrfMasterRows,
+    DuplicateGtinMasterRows,
+    DuplicateNobbApprovalLinksByNumber,
+    DuplicateNrfApprovalLinksByNumber,
+    DuplicateGtinApprovalLinksByNumber,
+    HolderContactNotLinkedToHolderCompany,
+    ApprovalDuplicateSelfLink,
+    ApprovalCoverageSelfLink,
+    InactiveCompanyWithActiveHeldApprovals,
+    ProjectWithInactiveProjectLeader,
+    PersonMultipleWorkEmails
+}

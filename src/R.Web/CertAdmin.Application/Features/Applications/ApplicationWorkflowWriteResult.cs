@@ -1,0 +1,8 @@
+namespace CertAdmin.Application.Features.Applications;
+
+public enum ApplicationWorkflowWriteStatus
+{
+    Succeeded,
+    NotFound,
+    Conflict
+}

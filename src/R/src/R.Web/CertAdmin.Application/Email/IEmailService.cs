@@ -1,0 +1,13 @@
+namespace CertAdmin.Application.Email;
+
+public interface IEmailService
+{
+    Task<MailSendOutcome> SendTemplateMailAsync(
+        string toMail,
+        string toName,
+        EmailTemplateMessageOptions messageOptions,
+        bool bypassDeliveryOverride = false,
+        CancellationToken cancellationToken = default);
+
+    Task<bool> ValidateProviderAsync(CancellationToken cancellationToken = default);
+}

@@ -1,0 +1,8 @@
+namespace CertAdmin.Application.Email;
+
+public enum MailDeliveryMode
+{
+    LogOnly,
+    Override,
+    Live
+}

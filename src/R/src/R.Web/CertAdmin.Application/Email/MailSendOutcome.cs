@@ -1,0 +1,7 @@
+namespace CertAdmin.Application.Email;
+
+public enum MailSendOutcome
+{
+    Sent,
+    Suppressed
+}

@@ -1,0 +1,7 @@
+using System.ComponentModel.DataAnnotations;
+
+namespace CertAdmin.Application.Features.Applications.Workflow;
+
+public sealed record CancelApplicationAssessmentCommand(
+    [property: Required] ApplicationAssessmentCommandMetadata Metadata,
+    string Reason);
