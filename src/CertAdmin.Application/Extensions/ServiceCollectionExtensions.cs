@@ -2,19 +2,19 @@ using CertAdmin.Application.Authentication;
 using CertAdmin.Application.Features.Dashboard;
 using CertAdmin.Application.Features.Employees;
 using CertAdmin.Application.Features.EmailTemplateEditor;
-using CertAdmin.Application.Features.Approvals.ExpireApprovals;
+// using CertAdmin.Application.Features.Approvals.ExpireApprovals; // pending: revision portfolio
 using CertAdmin.Application.Features.Admin;
-using CertAdmin.Application.Features.AdminDiagnostics;
+// using CertAdmin.Application.Features.AdminDiagnostics; // pending: admin
 using CertAdmin.Application.Features.Addresses;
-using CertAdmin.Application.Features.ApprovalDisciplines;
-using CertAdmin.Application.Features.AccessRequests;
-using CertAdmin.Application.Features.ApprovalSnapshots;
-using CertAdmin.Application.Features.ApprovalSnapshots.CreateMonthlyApprovalSnapshots;
-using CertAdmin.Application.Features.AuditEvents;
+// using CertAdmin.Application.Features.ApprovalDisciplines; // pending: product approvals
+// using CertAdmin.Application.Features.AccessRequests; // pending: identity
+// using CertAdmin.Application.Features.ApprovalSnapshots; // pending: revision portfolio
+// using CertAdmin.Application.Features.ApprovalSnapshots.CreateMonthlyApprovalSnapshots; // pending: revision portfolio
+// using CertAdmin.Application.Features.AuditEvents; // pending: admin
 using CertAdmin.Application.Features.Companies;
 using CertAdmin.Application.Features.ControlFees;
 using CertAdmin.Application.Features.Documents;
-using CertAdmin.Application.Features.Documents.PublishDocument;
+// using CertAdmin.Application.Features.Documents.PublishDocument; // pending: revision portfolio
 using CertAdmin.Application.Features.FollowUps;
 using CertAdmin.Application.Features.GridViewTemplates;
 using CertAdmin.Application.Features.Lookup;
@@ -25,16 +25,16 @@ using CertAdmin.Application.Features.Projects;
 using CertAdmin.Application.Features.ProductApprovals;
 using CertAdmin.Application.Features.ProductApprovals.ApprovalControl;
 using CertAdmin.Application.Features.ProductApprovals.Indexing;
-using CertAdmin.Application.Features.ProductApprovals.CreateProductApproval;
-using CertAdmin.Application.Features.ProductApprovals.UpdateProductApproval;
+// using CertAdmin.Application.Features.ProductApprovals.CreateProductApproval; // pending: product approvals
+// using CertAdmin.Application.Features.ProductApprovals.UpdateProductApproval; // pending: product approvals
 using CertAdmin.Application.Features.ProductGroups;
 using CertAdmin.Application.Features.Reports;
 using CertAdmin.Application.Features.RevisionChecklists;
-using CertAdmin.Application.Features.RevisionChecklists.CreateRevisionChecklistEntries;
+// using CertAdmin.Application.Features.RevisionChecklists.CreateRevisionChecklistEntries; // pending: revision checklists
 using CertAdmin.Application.Features.RolePageSettings;
 using CertAdmin.Application.Features.Users;
-using CertAdmin.Application.Features.Applications.ApprovalHandoff;
-using CertAdmin.Application.Features.Applications.FollowUp;
+// using CertAdmin.Application.Features.Applications.ApprovalHandoff; // pending: applications
+// using CertAdmin.Application.Features.Applications.FollowUp; // pending: application workflow
 using CertAdmin.Application.Features.Applications.PersonApplications;
 using CertAdmin.Application.Features.Applications.Processing;
 using CertAdmin.Application.Features.Applications.Workflow;
@@ -50,129 +50,129 @@ public static class ServiceCollectionExtensions
 {
     public static IServiceCollection AddApplication(this IServiceCollection services)
     {
-        services.AddSingleton<IProductApprovalIndexingQueue, ProductApprovalIndexingQueue>();
-        services.AddScoped<ProductApprovalIndexingProcessor>();
-        services.AddScoped<DocumentMigrationService>();
-        services.AddScoped<DocumentMigrationStatusService>();
-        services.AddScoped<AuthorizationDecisionService>();
-        services.AddScoped<IAuthorizationEmployeeContextService, AuthorizationEmployeeContextService>();
+        // services.AddSingleton<IProductApprovalIndexingQueue, ProductApprovalIndexingQueue>(); // pending: product approvals
+        // services.AddScoped<ProductApprovalIndexingProcessor>(); // pending: product approvals
+        // services.AddScoped<DocumentMigrationService>(); // pending: admin
+        // services.AddScoped<DocumentMigrationStatusService>(); // pending: admin
+        // services.AddScoped<AuthorizationDecisionService>(); // pending: identity
+        // services.AddScoped<IAuthorizationEmployeeContextService, AuthorizationEmployeeContextService>(); // pending: identity
         services.AddScoped<EmployeeRoleAssignmentPolicy>();
-        services.AddScoped<OutboxProcessingService>();
-        services.AddScoped<RevisionChecklistNotificationEmailSender>();
-        services.AddScoped<AdditionalEmailRecipientMutationService>();
-        services.AddScoped<AdminApprovalEmailPreviewService>();
-        services.AddScoped<AdminDiagnosticsService>();
-        services.AddScoped<CreateInitialApprovalSnapshotOperation>();
+        // services.AddScoped<OutboxProcessingService>(); // pending: notifications
+        // services.AddScoped<RevisionChecklistNotificationEmailSender>(); // pending: revision checklists
+        // services.AddScoped<AdditionalEmailRecipientMutationService>(); // pending: admin
+        // services.AddScoped<AdminApprovalEmailPreviewService>(); // pending: notifications
+        // services.AddScoped<AdminDiagnosticsService>(); // pending: admin
+        // services.AddScoped<CreateInitialApprovalSnapshotOperation>(); // pending: revision portfolio
         services.AddScoped<AddressMutationService>();
-        services.AddScoped<ApprovalDisciplineMutationService>();
-        services.AddScoped<AuditEventFeedService>();
-        services.AddScoped<CompanyMutationService>();
+        // services.AddScoped<ApprovalDisciplineMutationService>(); // pending: product approvals
+        // services.AddScoped<AuditEventFeedService>(); // pending: admin
+        // services.AddScoped<CompanyMutationService>(); // pending: companies
         services.AddScoped<ControlFeeMutationService>();
-        services.AddScoped<PublishedDocumentFileReadService>();
-        services.AddScoped<DocumentUrlPublicationService>();
-        services.AddScoped<PublishedDocumentDeletionService>();
-        services.AddScoped<EmployeeDetailsService>();
+        // services.AddScoped<PublishedDocumentFileReadService>(); // pending: revision portfolio
+        // services.AddScoped<DocumentUrlPublicationService>(); // pending: revision portfolio
+        // services.AddScoped<PublishedDocumentDeletionService>(); // pending: revision portfolio
+        // services.AddScoped<EmployeeDetailsService>(); // pending: identity
         services.AddScoped<FollowUpReadService>();
-        services.AddScoped<FollowUpMutationService>();
-        services.AddScoped<FollowUpBulkCreationService>();
-        services.AddScoped<FollowUpBulkUpdateService>();
+        // services.AddScoped<FollowUpMutationService>(); // pending: persons
+        // services.AddScoped<FollowUpBulkCreationService>(); // pending: persons
+        // services.AddScoped<FollowUpBulkUpdateService>(); // pending: persons
         services.AddScoped<ScopeMutationService>();
-        services.AddScoped<PersonApprovalDetailsService>();
-        services.AddScoped<PersonApprovalCreationService>();
-        services.AddScoped<PersonApprovalUpdateService>();
-        services.AddScoped<PersonApprovalHistoryService>();
-        services.AddScoped<PersonApprovalNumberService>();
-        services.AddScoped<PersonDetailsService>();
-        services.AddScoped<PersonMutationService>();
+        // services.AddScoped<PersonApprovalDetailsService>(); // pending: persons
+        // services.AddScoped<PersonApprovalCreationService>(); // pending: persons
+        // services.AddScoped<PersonApprovalUpdateService>(); // pending: persons
+        // services.AddScoped<PersonApprovalHistoryService>(); // pending: persons
+        // services.AddScoped<PersonApprovalNumberService>(); // pending: persons
+        // services.AddScoped<PersonDetailsService>(); // pending: persons
+        // services.AddScoped<PersonMutationService>(); // pending: persons
         services.AddScoped<PersonPhotoReadService>();
         services.AddScoped<PersonPhotoMutationService>();
-        services.AddScoped<PersonProvisioningMutationService>();
-        services.AddScoped<ProductApprovalCoverageMutationService>();
-        services.AddScoped<ProductApprovalDuplicateMutationService>();
+        // services.AddScoped<PersonProvisioningMutationService>(); // pending: persons
+        // services.AddScoped<ProductApprovalCoverageMutationService>(); // pending: product approvals
+        // services.AddScoped<ProductApprovalDuplicateMutationService>(); // pending: product approvals
         services.AddScoped<ProductApprovalGtinMutationService>();
         services.AddScoped<ProductApprovalNobbMutationService>();
         services.AddScoped<ProductApprovalNrfMutationService>();
         services.AddScoped<ProductApprovalDetailsService>();
         services.AddScoped<ProductApprovalNumberHintService>();
-        services.AddScoped<CreateProductApprovalUseCase>();
-        services.AddScoped<UpdateProductApprovalUseCase>();
-        services.AddScoped<ProductStandardMutationService>();
-        services.AddScoped<ProductGroupMutationService>();
-        services.AddScoped<ProductGroupApprovalUsageService>();
-        services.AddScoped<ProductGroupCategorySummaryService>();
+        // services.AddScoped<CreateProductApprovalUseCase>(); // pending: product approvals
+        // services.AddScoped<UpdateProductApprovalUseCase>(); // pending: product approvals
+        // services.AddScoped<ProductStandardMutationService>(); // pending: product approvals
+        // services.AddScoped<ProductGroupMutationService>(); // pending: product approvals
+        // services.AddScoped<ProductGroupApprovalUsageService>(); // pending: product approvals
+        // services.AddScoped<ProductGroupCategorySummaryService>(); // pending: product approvals
         services.AddScoped<ProjectDetailsService>();
         services.AddScoped<ProjectApprovalRelationshipService>();
         services.AddScoped<ProjectMutationService>();
-        services.AddScoped<AllValidApprovalsPerYearService>();
+        // services.AddScoped<AllValidApprovalsPerYearService>(); // pending: dashboard
         services.AddScoped<RevisionChecklistEntryReadService>();
-        services.AddScoped<RevisionChecklistReadService>();
-        services.AddScoped<RevisionChecklistMutationService>();
-        services.AddScoped<RevisionChecklistStateService>();
-        services.AddScoped<RevisionChecklistAccessGuard>();
+        // services.AddScoped<RevisionChecklistReadService>(); // pending: revision checklists
+        // services.AddScoped<RevisionChecklistMutationService>(); // pending: revision checklists
+        // services.AddScoped<RevisionChecklistStateService>(); // pending: revision checklists
+        // services.AddScoped<RevisionChecklistAccessGuard>(); // pending: revision checklists
         services.AddScoped<RevisionChecklistTemplateReadService>();
         services.AddScoped<RevisionChecklistTemplateMutationService>();
-        services.AddScoped<CurrentUserReadService>();
+        // services.AddScoped<CurrentUserReadService>(); // pending: identity
         services.AddScoped<CurrentUserAuthCacheInvalidationService>();
         services.AddScoped<SearchWordValidationService>();
         services.AddScoped<SearchWordMutationService>();
-        services.AddSingleton<IUserAuthCacheInvalidationService, UserAuthCacheInvalidationService>();
-        services.AddScoped<AdministratorDashboardHomeRoleBuilder>();
-        services.AddScoped<SicDashboardHomeRoleBuilder>();
-        services.AddScoped<ProjectLeaderDashboardHomeRoleBuilder>();
-        services.AddScoped<HeadOfResearchDashboardHomeRoleBuilder>();
-        services.AddScoped<PersonCertificationDashboardHomeRoleBuilder>();
-        services.AddScoped<ApplicationSubmissionReadService>();
-        services.AddScoped<ApplicationSubmissionMutationService>();
-        services.AddScoped<ApplicationReviewWorkflowService>();
-        services.AddScoped<ApplicationExportService>();
-        services.AddScoped<ApplicationApprovalPrefillService>();
-        services.AddScoped<ApplicationFileReadService>();
-        services.AddScoped<ApplicationWorkflowReadService>();
-        services.AddScoped<ApplicationWorkflowTaskNotificationService>();
-        services.AddScoped<IApplicationWorkflowCommandService, ApplicationWorkflowCommandService>();
-        services.AddScoped<IApplicationInternalWorkflowProcessor, ApplicationInternalWorkflowProcessor>();
-        services.AddScoped<ApplicationInternalFileService>();
-        services.AddScoped<CreateApprovalFromApplicationUseCase>();
-        services.AddScoped<PersonApplicationReadService>();
-        services.AddScoped<PersonApplicationCommandService>();
-        services.AddScoped<PersonApplicationIntakeProcessor>();
-        services.AddScoped<AccessRequestReviewService>();
-        services.AddScoped<AccessRequestNotificationEmailSender>();
-        services.AddScoped<CompanyContactManagementService>();
-        services.AddScoped<EmployeeProfileMutationService>();
-        services.AddScoped<GridViewTemplateReadService>();
-        services.AddScoped<GridViewTemplateMutationService>();
+        // services.AddSingleton<IUserAuthCacheInvalidationService, UserAuthCacheInvalidationService>(); // pending: identity
+        // services.AddScoped<AdministratorDashboardHomeRoleBuilder>(); // pending: dashboard
+        // services.AddScoped<SicDashboardHomeRoleBuilder>(); // pending: dashboard
+        // services.AddScoped<ProjectLeaderDashboardHomeRoleBuilder>(); // pending: dashboard
+        // services.AddScoped<HeadOfResearchDashboardHomeRoleBuilder>(); // pending: dashboard
+        // services.AddScoped<PersonCertificationDashboardHomeRoleBuilder>(); // pending: dashboard
+        // services.AddScoped<ApplicationSubmissionReadService>(); // pending: applications
+        // services.AddScoped<ApplicationSubmissionMutationService>(); // pending: applications
+        // services.AddScoped<ApplicationReviewWorkflowService>(); // pending: applications
+        // services.AddScoped<ApplicationExportService>(); // pending: applications
+        // services.AddScoped<ApplicationApprovalPrefillService>(); // pending: applications
+        // services.AddScoped<ApplicationFileReadService>(); // pending: applications
+        // services.AddScoped<ApplicationWorkflowReadService>(); // pending: application workflow
+        // services.AddScoped<ApplicationWorkflowTaskNotificationService>(); // pending: application workflow
+        // services.AddScoped<IApplicationWorkflowCommandService, ApplicationWorkflowCommandService>(); // pending: application workflow
+        // services.AddScoped<IApplicationInternalWorkflowProcessor, ApplicationInternalWorkflowProcessor>(); // pending: application workflow
+        // services.AddScoped<ApplicationInternalFileService>(); // pending: application workflow
+        // services.AddScoped<CreateApprovalFromApplicationUseCase>(); // pending: applications
+        // services.AddScoped<PersonApplicationReadService>(); // pending: person applications
+        // services.AddScoped<PersonApplicationCommandService>(); // pending: person applications
+        // services.AddScoped<PersonApplicationIntakeProcessor>(); // pending: person applications
+        // services.AddScoped<AccessRequestReviewService>(); // pending: identity
+        // services.AddScoped<AccessRequestNotificationEmailSender>(); // pending: identity
+        // services.AddScoped<CompanyContactManagementService>(); // pending: companies
+        // services.AddScoped<EmployeeProfileMutationService>(); // pending: identity
+        // services.AddScoped<GridViewTemplateReadService>(); // pending: companies
+        // services.AddScoped<GridViewTemplateMutationService>(); // pending: companies
         services.AddScoped<RolePageSettingsService>();
-        services.AddScoped<PublishDocumentUseCase>();
-        services.AddScoped<FileUploadService>();
-        services.AddScoped<ProductApprovalNotificationProcessingService>();
-        services.AddScoped<PersonApprovalNotificationProcessingService>();
-        services.AddScoped<ExpireApprovalsUseCase>();
-        services.AddScoped<CreateMonthlyApprovalSnapshotsUseCase>();
-        services.AddScoped<ProductApprovalRevisionPortfolioWorkflowService>();
-        services.AddScoped<UpdateProductApprovalRevisionPortfolioUseCase>();
-        services.AddScoped<ApprovalControlUseCase>();
-        services.AddScoped<ProductApprovalSearchIndexMaintenanceService>();
-        services.AddScoped<RevisionChecklistDeletionService>();
-        services.AddScoped<RevisionChecklistEntryMutationService>();
-        services.AddScoped<HolderChecklistMessageNotificationService>();
-        services.AddScoped<RevisionChecklistReminderService>();
-        services.AddScoped<CreateRevisionChecklistEntriesUseCase>();
-        services.AddScoped<RevisionPortfolioFiveYearChecklistCreationService>();
-        services.AddScoped<RevisionPortfolioChecklistTemplateCreationService>();
-        services.AddScoped<RevisionPortfolioChecklistCreationService>();
-        services.AddScoped<IRevisionPortfolioChecklistCreationService>(provider =>
-            provider.GetRequiredService<RevisionPortfolioChecklistCreationService>());
-        services.AddScoped<DashboardHomeCompositionService>();
-        services.AddScoped<ProjectLeaderRevisionListService>();
-        services.AddScoped<ProjectLeaderRecentActivityService>();
+        // services.AddScoped<PublishDocumentUseCase>(); // pending: revision portfolio
+        // services.AddScoped<FileUploadService>(); // pending: admin
+        // services.AddScoped<ProductApprovalNotificationProcessingService>(); // pending: notifications
+        // services.AddScoped<PersonApprovalNotificationProcessingService>(); // pending: notifications
+        // services.AddScoped<ExpireApprovalsUseCase>(); // pending: revision portfolio
+        // services.AddScoped<CreateMonthlyApprovalSnapshotsUseCase>(); // pending: revision portfolio
+        // services.AddScoped<ProductApprovalRevisionPortfolioWorkflowService>(); // pending: revision portfolio
+        // services.AddScoped<UpdateProductApprovalRevisionPortfolioUseCase>(); // pending: revision portfolio
+        // services.AddScoped<ApprovalControlUseCase>(); // pending: revision portfolio
+        // services.AddScoped<ProductApprovalSearchIndexMaintenanceService>(); // pending: product approvals
+        // services.AddScoped<RevisionChecklistDeletionService>(); // pending: revision checklists
+        // services.AddScoped<RevisionChecklistEntryMutationService>(); // pending: revision checklists
+        // services.AddScoped<HolderChecklistMessageNotificationService>(); // pending: revision checklists
+        // services.AddScoped<RevisionChecklistReminderService>(); // pending: revision checklists
+        // services.AddScoped<CreateRevisionChecklistEntriesUseCase>(); // pending: revision checklists
+        // services.AddScoped<RevisionPortfolioFiveYearChecklistCreationService>(); // pending: revision checklists
+        // services.AddScoped<RevisionPortfolioChecklistTemplateCreationService>(); // pending: revision checklists
+        // services.AddScoped<RevisionPortfolioChecklistCreationService>(); // pending: revision checklists
+        // services.AddScoped<IRevisionPortfolioChecklistCreationService>(provider => // pending: revision checklists
+            // provider.GetRequiredService<RevisionPortfolioChecklistCreationService>());
+        // services.AddScoped<DashboardHomeCompositionService>(); // pending: dashboard
+        // services.AddScoped<ProjectLeaderRevisionListService>(); // pending: dashboard
+        // services.AddScoped<ProjectLeaderRecentActivityService>(); // pending: dashboard
         services.AddScoped<LatestPublishedApprovalReadService>();
         services.AddScoped<DashboardExpiringApprovalService>();
-        services.AddScoped<CurrentUserNotificationManagementService>();
-        services.AddScoped<ApprovalTestMailService>();
+        // services.AddScoped<CurrentUserNotificationManagementService>(); // pending: notifications
+        // services.AddScoped<ApprovalTestMailService>(); // pending: notifications
         services.AddScoped<EmailTemplateReadService>();
         services.AddScoped<EmailTemplateMutationService>();
-        services.AddScoped<NotificationEmailTemplateResolver>();
+        // services.AddScoped<NotificationEmailTemplateResolver>(); // pending: notifications
 
         return services;
     }

@@ -1,5 +1,4 @@
 using CertAdmin.Domain.Model;
-using CertAdmin.Domain.Model.Document;
 using CertAdmin.Domain.Utility;
 using Microsoft.Extensions.Options;
 

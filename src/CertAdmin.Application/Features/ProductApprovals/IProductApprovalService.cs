@@ -1,4 +1,5 @@
 using CertAdmin.Domain.Entities;
+using CertAdmin.Domain.Model;
 
 namespace CertAdmin.Application.Features.ProductApprovals;
 

@@ -1,5 +1,4 @@
 using CertAdmin.Application.Common.Contracts;
-using CertAdmin.Application.Common.Options;
 using CertAdmin.Application.Features.ProductApprovals;
 using CertAdmin.Domain.Model;
 using Microsoft.Extensions.Logging;

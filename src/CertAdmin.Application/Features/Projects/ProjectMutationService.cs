@@ -16,7 +16,7 @@ public sealed class ProjectMutationService
 
     public async Task<Result<ProjectDto>> CreateProjectAsync(ProjectCreateDto projectDto, CancellationToken cancellationToken)
     {
-        if (await facts.ProjectNumberExistsAsync(projectDto.Number, cancellationToken: cancellationToken))
+        if (await facts.ProjectNumberExistsAsync(projectDto.Number, null, cancellationToken))
         {
             throw new ProjectNumberConflictException();
         }

@@ -1,5 +1,4 @@
 using CertAdmin.Application.Common.Contracts;
-using CertAdmin.Application.Common.Options;
 
 namespace CertAdmin.Application.Features.Reports;
 

@@ -1,4 +1,3 @@
-using CertAdmin.Domain.Enum;
 
 namespace CertAdmin.Application.Features.Reports;
 

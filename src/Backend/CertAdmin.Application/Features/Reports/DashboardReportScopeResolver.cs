@@ -1,5 +1,4 @@
 using CertAdmin.Application.Authentication;
-using CertAdmin.Application.Common.Errors;
 using CertAdmin.Application.Common.Results;
 using CertAdmin.Application.Utility;
 

@@ -1,5 +1,4 @@
 using CertAdmin.Domain.Entities;
-using CertAdmin.Domain.Entities.Directory;
 using CertAdmin.Domain.Utility;
 
 namespace CertAdmin.Application.Features.Applications.Processing;

@@ -1,4 +1,3 @@
-using CertAdmin.Domain.Enums;
 
 namespace CertAdmin.Application.Features.Applications.Workflow;
 

@@ -1,5 +1,4 @@
 using CertAdmin.Application.Authentication;
-using CertAdmin.Application.Common.Cancellation;
 using CertAdmin.Application.Common.Results;
 
 namespace CertAdmin.Application.Features.Notifications;

@@ -1,5 +1,4 @@
 using System.ComponentModel.DataAnnotations;
-using CertAdmin.Application.Serialization;
 
 namespace CertAdmin.Application.Features.Companies;
 

@@ -1,6 +1,5 @@
 using CertAdmin.Application.Features.Lookup;
 using CertAdmin.Domain.Utility;
-using CertAdmin.Application.Serialization;
 using System.ComponentModel.DataAnnotations;
 using System.Text.Json.Serialization;
 

@@ -1,5 +1,4 @@
 using System.ComponentModel.DataAnnotations;
-using CertAdmin.Application.Serialization;
 using CertAdmin.Application.Features.Lookup;
 using CertAdmin.Domain.Utility;
 

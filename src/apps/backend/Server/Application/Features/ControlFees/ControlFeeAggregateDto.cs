@@ -1,4 +1,3 @@
-using CertAdmin.Application.Serialization;
 
 namespace CertAdmin.Application.Features.ControlFees;
 

@@ -1,0 +1,6 @@
+namespace CertAdmin.Application.Features.Employees;
+
+/// <summary>
+/// An employee as a project's manager. The caller's queries fill it; this layer reads no member.
+/// </summary>
+public class EmployeeDto;

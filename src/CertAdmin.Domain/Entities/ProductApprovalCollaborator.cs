@@ -1,0 +1,3 @@
+namespace CertAdmin.Domain.Entities;
+
+public class ProductApprovalCollaborator;

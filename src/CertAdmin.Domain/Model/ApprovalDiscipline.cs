@@ -1,0 +1,3 @@
+namespace CertAdmin.Domain.Model;
+
+public class ApprovalDiscipline;

@@ -1,0 +1,6 @@
+namespace CertAdmin.Domain.Model;
+
+public class RevisionChecklist
+{
+    public DateTime? CompletedAt { get; set; }
+}

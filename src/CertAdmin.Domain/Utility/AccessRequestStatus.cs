@@ -1,0 +1,5 @@
+namespace CertAdmin.Domain.Utility;
+
+public enum AccessRequestStatus
+{
+}

@@ -1,0 +1,7 @@
+namespace CertAdmin.Domain.Utility;
+
+public enum ApplicationResearchRecommendationOutcome
+{
+    ApproveOpinion = 1,
+    RequestCorrection = 2
+}

@@ -1,0 +1,6 @@
+namespace CertAdmin.Domain.Utility;
+
+public enum RenewalIntent
+{
+    BeenInContactNotClear = 1
+}
