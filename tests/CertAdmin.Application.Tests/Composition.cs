@@ -1,4 +1,5 @@
 using CertAdmin.Application;
+using CertAdmin.Application.Common.Transactions;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace CertAdmin.Application.Tests;
@@ -14,5 +15,13 @@ internal static class Composition
         var services = new ServiceCollection().AddApplication();
         addPorts(services);
         return services.BuildServiceProvider().CreateScope().ServiceProvider.GetRequiredService<T>();
+    }
+
+    /// <summary>A unit of work that runs the operations it is given that return a <typeparamref name="TResult"/>.</summary>
+    public static IUnitOfWork RunsOperations<TResult>(this IUnitOfWork unitOfWork)
+    {
+        unitOfWork.ExecuteInTransactionAsync(Arg.Any<Func<CancellationToken, Task<TResult>>>(), Arg.Any<CancellationToken>())
+            .Returns(call => call.Arg<Func<CancellationToken, Task<TResult>>>()(call.Arg<CancellationToken>()));
+        return unitOfWork;
     }
 }

@@ -4,13 +4,13 @@ using CertAdmin.Application.Features.Employees;
 using CertAdmin.Application.Features.EmailTemplateEditor;
 // using CertAdmin.Application.Features.Approvals.ExpireApprovals; // pending: revision portfolio
 using CertAdmin.Application.Features.Admin;
-// using CertAdmin.Application.Features.AdminDiagnostics; // pending: admin
+using CertAdmin.Application.Features.AdminDiagnostics;
 using CertAdmin.Application.Features.Addresses;
 // using CertAdmin.Application.Features.ApprovalDisciplines; // pending: product approvals
 // using CertAdmin.Application.Features.AccessRequests; // pending: identity
 // using CertAdmin.Application.Features.ApprovalSnapshots; // pending: revision portfolio
 // using CertAdmin.Application.Features.ApprovalSnapshots.CreateMonthlyApprovalSnapshots; // pending: revision portfolio
-// using CertAdmin.Application.Features.AuditEvents; // pending: admin
+using CertAdmin.Application.Features.AuditEvents;
 using CertAdmin.Application.Features.Companies;
 using CertAdmin.Application.Features.ControlFees;
 using CertAdmin.Application.Features.Documents;
@@ -52,20 +52,20 @@ public static class ServiceCollectionExtensions
     {
         // services.AddSingleton<IProductApprovalIndexingQueue, ProductApprovalIndexingQueue>(); // pending: product approvals
         // services.AddScoped<ProductApprovalIndexingProcessor>(); // pending: product approvals
-        // services.AddScoped<DocumentMigrationService>(); // pending: admin
-        // services.AddScoped<DocumentMigrationStatusService>(); // pending: admin
+        services.AddScoped<DocumentMigrationService>();
+        services.AddScoped<DocumentMigrationStatusService>();
         // services.AddScoped<AuthorizationDecisionService>(); // pending: identity
         // services.AddScoped<IAuthorizationEmployeeContextService, AuthorizationEmployeeContextService>(); // pending: identity
         services.AddScoped<EmployeeRoleAssignmentPolicy>();
         // services.AddScoped<OutboxProcessingService>(); // pending: notifications
         // services.AddScoped<RevisionChecklistNotificationEmailSender>(); // pending: revision checklists
-        // services.AddScoped<AdditionalEmailRecipientMutationService>(); // pending: admin
+        services.AddScoped<AdditionalEmailRecipientMutationService>();
         // services.AddScoped<AdminApprovalEmailPreviewService>(); // pending: notifications
-        // services.AddScoped<AdminDiagnosticsService>(); // pending: admin
+        services.AddScoped<AdminDiagnosticsService>();
         // services.AddScoped<CreateInitialApprovalSnapshotOperation>(); // pending: revision portfolio
         services.AddScoped<AddressMutationService>();
         // services.AddScoped<ApprovalDisciplineMutationService>(); // pending: product approvals
-        // services.AddScoped<AuditEventFeedService>(); // pending: admin
+        services.AddScoped<AuditEventFeedService>();
         // services.AddScoped<CompanyMutationService>(); // pending: companies
         services.AddScoped<ControlFeeMutationService>();
         // services.AddScoped<PublishedDocumentFileReadService>(); // pending: revision portfolio
@@ -144,7 +144,7 @@ public static class ServiceCollectionExtensions
         // services.AddScoped<GridViewTemplateMutationService>(); // pending: companies
         services.AddScoped<RolePageSettingsService>();
         // services.AddScoped<PublishDocumentUseCase>(); // pending: revision portfolio
-        // services.AddScoped<FileUploadService>(); // pending: admin
+        services.AddScoped<FileUploadService>();
         // services.AddScoped<ProductApprovalNotificationProcessingService>(); // pending: notifications
         // services.AddScoped<PersonApprovalNotificationProcessingService>(); // pending: notifications
         // services.AddScoped<ExpireApprovalsUseCase>(); // pending: revision portfolio
