@@ -7,7 +7,7 @@ using CertAdmin.Application.Features.Admin;
 using CertAdmin.Application.Features.AdminDiagnostics;
 using CertAdmin.Application.Features.Addresses;
 // using CertAdmin.Application.Features.ApprovalDisciplines; // pending: product approvals
-// using CertAdmin.Application.Features.AccessRequests; // pending: identity
+using CertAdmin.Application.Features.AccessRequests;
 // using CertAdmin.Application.Features.ApprovalSnapshots; // pending: revision portfolio
 // using CertAdmin.Application.Features.ApprovalSnapshots.CreateMonthlyApprovalSnapshots; // pending: revision portfolio
 using CertAdmin.Application.Features.AuditEvents;
@@ -54,8 +54,7 @@ public static class ServiceCollectionExtensions
         // services.AddScoped<ProductApprovalIndexingProcessor>(); // pending: product approvals
         services.AddScoped<DocumentMigrationService>();
         services.AddScoped<DocumentMigrationStatusService>();
-        // services.AddScoped<AuthorizationDecisionService>(); // pending: identity
-        // services.AddScoped<IAuthorizationEmployeeContextService, AuthorizationEmployeeContextService>(); // pending: identity
+        services.AddScoped<IAuthorizationEmployeeContextService, AuthorizationEmployeeContextService>();
         services.AddScoped<EmployeeRoleAssignmentPolicy>();
         // services.AddScoped<OutboxProcessingService>(); // pending: notifications
         // services.AddScoped<RevisionChecklistNotificationEmailSender>(); // pending: revision checklists
@@ -71,7 +70,7 @@ public static class ServiceCollectionExtensions
         // services.AddScoped<PublishedDocumentFileReadService>(); // pending: revision portfolio
         // services.AddScoped<DocumentUrlPublicationService>(); // pending: revision portfolio
         // services.AddScoped<PublishedDocumentDeletionService>(); // pending: revision portfolio
-        // services.AddScoped<EmployeeDetailsService>(); // pending: identity
+        services.AddScoped<EmployeeDetailsService>();
         services.AddScoped<FollowUpReadService>();
         // services.AddScoped<FollowUpMutationService>(); // pending: persons
         // services.AddScoped<FollowUpBulkCreationService>(); // pending: persons
@@ -111,11 +110,11 @@ public static class ServiceCollectionExtensions
         // services.AddScoped<RevisionChecklistAccessGuard>(); // pending: revision checklists
         services.AddScoped<RevisionChecklistTemplateReadService>();
         services.AddScoped<RevisionChecklistTemplateMutationService>();
-        // services.AddScoped<CurrentUserReadService>(); // pending: identity
+        services.AddScoped<CurrentUserReadService>();
         services.AddScoped<CurrentUserAuthCacheInvalidationService>();
         services.AddScoped<SearchWordValidationService>();
         services.AddScoped<SearchWordMutationService>();
-        // services.AddSingleton<IUserAuthCacheInvalidationService, UserAuthCacheInvalidationService>(); // pending: identity
+        services.AddSingleton<IUserAuthCacheInvalidationService, UserAuthCacheInvalidationService>();
         // services.AddScoped<AdministratorDashboardHomeRoleBuilder>(); // pending: dashboard
         // services.AddScoped<SicDashboardHomeRoleBuilder>(); // pending: dashboard
         // services.AddScoped<ProjectLeaderDashboardHomeRoleBuilder>(); // pending: dashboard
@@ -136,10 +135,10 @@ public static class ServiceCollectionExtensions
         // services.AddScoped<PersonApplicationReadService>(); // pending: person applications
         // services.AddScoped<PersonApplicationCommandService>(); // pending: person applications
         // services.AddScoped<PersonApplicationIntakeProcessor>(); // pending: person applications
-        // services.AddScoped<AccessRequestReviewService>(); // pending: identity
-        // services.AddScoped<AccessRequestNotificationEmailSender>(); // pending: identity
+        services.AddScoped<AccessRequestReviewService>();
+        services.AddScoped<AccessRequestNotificationEmailSender>();
         // services.AddScoped<CompanyContactManagementService>(); // pending: companies
-        // services.AddScoped<EmployeeProfileMutationService>(); // pending: identity
+        services.AddScoped<EmployeeProfileMutationService>();
         // services.AddScoped<GridViewTemplateReadService>(); // pending: companies
         // services.AddScoped<GridViewTemplateMutationService>(); // pending: companies
         services.AddScoped<RolePageSettingsService>();

@@ -101,16 +101,16 @@ public sealed partial class AccessRequestNotificationEmailSender
             return;
         }
 
-        EmailSendResult sent = await _emailService.SendTemplateMailAsync(
+        MailSendOutcome sent = await _emailService.SendTemplateMailAsync(
             toMail,
             toName,
             new EmailTemplateMessageOptions(metaResult.Value.Subject, mapping.SendgridTemplateId)
             {
                 Data = data
             },
-            isInlineImageMail: false,
+            bypassDeliveryOverride: false,
             cancellationToken);
-        if (sent == EmailSendResult.Success)
+        if (sent == MailSendOutcome.Sent)
         {
             LogSent(_logger, templateKey, toMail);
         }

@@ -1,0 +1,13 @@
+namespace CertAdmin.Application.Email;
+
+/// <summary>
+/// A template mail to send: the subject, the provider's template id and the template's data.
+/// </summary>
+public sealed class EmailTemplateMessageOptions(string subject, string templateId)
+{
+    public string Subject { get; } = subject;
+
+    public string TemplateId { get; } = templateId;
+
+    public Dictionary<string, string> Data { get; init; } = [];
+}

@@ -1,0 +1,6 @@
+namespace CertAdmin.Application.Features.ProductGroups;
+
+/// <summary>
+/// An employee group; the caller's queries fill it.
+/// </summary>
+public class GroupDto;
