@@ -65,7 +65,7 @@ public static class ServiceCollectionExtensions
         services.AddScoped<AddressMutationService>();
         // services.AddScoped<ApprovalDisciplineMutationService>(); // pending: product approvals
         services.AddScoped<AuditEventFeedService>();
-        // services.AddScoped<CompanyMutationService>(); // pending: companies
+        services.AddScoped<CompanyMutationService>();
         services.AddScoped<ControlFeeMutationService>();
         // services.AddScoped<PublishedDocumentFileReadService>(); // pending: revision portfolio
         // services.AddScoped<DocumentUrlPublicationService>(); // pending: revision portfolio
@@ -137,10 +137,10 @@ public static class ServiceCollectionExtensions
         // services.AddScoped<PersonApplicationIntakeProcessor>(); // pending: person applications
         services.AddScoped<AccessRequestReviewService>();
         services.AddScoped<AccessRequestNotificationEmailSender>();
-        // services.AddScoped<CompanyContactManagementService>(); // pending: companies
+        services.AddScoped<CompanyContactManagementService>();
         services.AddScoped<EmployeeProfileMutationService>();
-        // services.AddScoped<GridViewTemplateReadService>(); // pending: companies
-        // services.AddScoped<GridViewTemplateMutationService>(); // pending: companies
+        services.AddScoped<GridViewTemplateReadService>();
+        services.AddScoped<GridViewTemplateMutationService>();
         services.AddScoped<RolePageSettingsService>();
         // services.AddScoped<PublishDocumentUseCase>(); // pending: revision portfolio
         services.AddScoped<FileUploadService>();

@@ -1,3 +1,6 @@
 namespace CertAdmin.Domain.Model;
 
-public class Company;
+public class Company
+{
+    public bool IsActive { get; set; }
+}
