@@ -72,20 +72,20 @@ public static class ServiceCollectionExtensions
         // services.AddScoped<PublishedDocumentDeletionService>(); // pending: revision portfolio
         services.AddScoped<EmployeeDetailsService>();
         services.AddScoped<FollowUpReadService>();
-        // services.AddScoped<FollowUpMutationService>(); // pending: persons
-        // services.AddScoped<FollowUpBulkCreationService>(); // pending: persons
-        // services.AddScoped<FollowUpBulkUpdateService>(); // pending: persons
+        services.AddScoped<FollowUpMutationService>();
+        services.AddScoped<FollowUpBulkCreationService>();
+        services.AddScoped<FollowUpBulkUpdateService>();
         services.AddScoped<ScopeMutationService>();
-        // services.AddScoped<PersonApprovalDetailsService>(); // pending: persons
-        // services.AddScoped<PersonApprovalCreationService>(); // pending: persons
-        // services.AddScoped<PersonApprovalUpdateService>(); // pending: persons
-        // services.AddScoped<PersonApprovalHistoryService>(); // pending: persons
-        // services.AddScoped<PersonApprovalNumberService>(); // pending: persons
-        // services.AddScoped<PersonDetailsService>(); // pending: persons
-        // services.AddScoped<PersonMutationService>(); // pending: persons
+        services.AddScoped<PersonApprovalDetailsService>();
+        services.AddScoped<PersonApprovalCreationService>();
+        services.AddScoped<PersonApprovalUpdateService>();
+        services.AddScoped<PersonApprovalHistoryService>();
+        services.AddScoped<PersonApprovalNumberService>();
+        services.AddScoped<PersonDetailsService>();
+        services.AddScoped<PersonMutationService>();
         services.AddScoped<PersonPhotoReadService>();
         services.AddScoped<PersonPhotoMutationService>();
-        // services.AddScoped<PersonProvisioningMutationService>(); // pending: persons
+        services.AddScoped<PersonProvisioningMutationService>();
         // services.AddScoped<ProductApprovalCoverageMutationService>(); // pending: product approvals
         // services.AddScoped<ProductApprovalDuplicateMutationService>(); // pending: product approvals
         services.AddScoped<ProductApprovalGtinMutationService>();

@@ -76,7 +76,7 @@ public sealed class FollowUpMutationService(
             request.OfficerId,
             request.ResultId), cancellationToken);
 
-        if (!state.ProductExists)
+        if (state is null || !state.ProductExists)
         {
             return Result.ValidationFailed<FollowUpReferenceState>($"Fant ikke produkt med ID {request.ProductId}.");
         }
