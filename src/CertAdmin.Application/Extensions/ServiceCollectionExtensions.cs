@@ -6,7 +6,7 @@ using CertAdmin.Application.Features.EmailTemplateEditor;
 using CertAdmin.Application.Features.Admin;
 using CertAdmin.Application.Features.AdminDiagnostics;
 using CertAdmin.Application.Features.Addresses;
-// using CertAdmin.Application.Features.ApprovalDisciplines; // pending: product approvals
+using CertAdmin.Application.Features.ApprovalDisciplines;
 using CertAdmin.Application.Features.AccessRequests;
 // using CertAdmin.Application.Features.ApprovalSnapshots; // pending: revision portfolio
 // using CertAdmin.Application.Features.ApprovalSnapshots.CreateMonthlyApprovalSnapshots; // pending: revision portfolio
@@ -25,8 +25,8 @@ using CertAdmin.Application.Features.Projects;
 using CertAdmin.Application.Features.ProductApprovals;
 using CertAdmin.Application.Features.ProductApprovals.ApprovalControl;
 using CertAdmin.Application.Features.ProductApprovals.Indexing;
-// using CertAdmin.Application.Features.ProductApprovals.CreateProductApproval; // pending: product approvals
-// using CertAdmin.Application.Features.ProductApprovals.UpdateProductApproval; // pending: product approvals
+using CertAdmin.Application.Features.ProductApprovals.CreateProductApproval;
+using CertAdmin.Application.Features.ProductApprovals.UpdateProductApproval;
 using CertAdmin.Application.Features.ProductGroups;
 using CertAdmin.Application.Features.Reports;
 using CertAdmin.Application.Features.RevisionChecklists;
@@ -50,8 +50,8 @@ public static class ServiceCollectionExtensions
 {
     public static IServiceCollection AddApplication(this IServiceCollection services)
     {
-        // services.AddSingleton<IProductApprovalIndexingQueue, ProductApprovalIndexingQueue>(); // pending: product approvals
-        // services.AddScoped<ProductApprovalIndexingProcessor>(); // pending: product approvals
+        services.AddSingleton<IProductApprovalIndexingQueue, ProductApprovalIndexingQueue>();
+        services.AddScoped<ProductApprovalIndexingProcessor>();
         services.AddScoped<DocumentMigrationService>();
         services.AddScoped<DocumentMigrationStatusService>();
         services.AddScoped<IAuthorizationEmployeeContextService, AuthorizationEmployeeContextService>();
@@ -63,7 +63,7 @@ public static class ServiceCollectionExtensions
         services.AddScoped<AdminDiagnosticsService>();
         // services.AddScoped<CreateInitialApprovalSnapshotOperation>(); // pending: revision portfolio
         services.AddScoped<AddressMutationService>();
-        // services.AddScoped<ApprovalDisciplineMutationService>(); // pending: product approvals
+        services.AddScoped<ApprovalDisciplineMutationService>();
         services.AddScoped<AuditEventFeedService>();
         services.AddScoped<CompanyMutationService>();
         services.AddScoped<ControlFeeMutationService>();
@@ -86,19 +86,19 @@ public static class ServiceCollectionExtensions
         services.AddScoped<PersonPhotoReadService>();
         services.AddScoped<PersonPhotoMutationService>();
         services.AddScoped<PersonProvisioningMutationService>();
-        // services.AddScoped<ProductApprovalCoverageMutationService>(); // pending: product approvals
-        // services.AddScoped<ProductApprovalDuplicateMutationService>(); // pending: product approvals
+        services.AddScoped<ProductApprovalCoverageMutationService>();
+        services.AddScoped<ProductApprovalDuplicateMutationService>();
         services.AddScoped<ProductApprovalGtinMutationService>();
         services.AddScoped<ProductApprovalNobbMutationService>();
         services.AddScoped<ProductApprovalNrfMutationService>();
         services.AddScoped<ProductApprovalDetailsService>();
         services.AddScoped<ProductApprovalNumberHintService>();
-        // services.AddScoped<CreateProductApprovalUseCase>(); // pending: product approvals
-        // services.AddScoped<UpdateProductApprovalUseCase>(); // pending: product approvals
-        // services.AddScoped<ProductStandardMutationService>(); // pending: product approvals
-        // services.AddScoped<ProductGroupMutationService>(); // pending: product approvals
-        // services.AddScoped<ProductGroupApprovalUsageService>(); // pending: product approvals
-        // services.AddScoped<ProductGroupCategorySummaryService>(); // pending: product approvals
+        services.AddScoped<CreateProductApprovalUseCase>();
+        services.AddScoped<UpdateProductApprovalUseCase>();
+        services.AddScoped<ProductStandardMutationService>();
+        services.AddScoped<ProductGroupMutationService>();
+        services.AddScoped<ProductGroupApprovalUsageService>();
+        services.AddScoped<ProductGroupCategorySummaryService>();
         services.AddScoped<ProjectDetailsService>();
         services.AddScoped<ProjectApprovalRelationshipService>();
         services.AddScoped<ProjectMutationService>();
@@ -151,7 +151,7 @@ public static class ServiceCollectionExtensions
         // services.AddScoped<ProductApprovalRevisionPortfolioWorkflowService>(); // pending: revision portfolio
         // services.AddScoped<UpdateProductApprovalRevisionPortfolioUseCase>(); // pending: revision portfolio
         // services.AddScoped<ApprovalControlUseCase>(); // pending: revision portfolio
-        // services.AddScoped<ProductApprovalSearchIndexMaintenanceService>(); // pending: product approvals
+        services.AddScoped<ProductApprovalSearchIndexMaintenanceService>();
         // services.AddScoped<RevisionChecklistDeletionService>(); // pending: revision checklists
         // services.AddScoped<RevisionChecklistEntryMutationService>(); // pending: revision checklists
         // services.AddScoped<HolderChecklistMessageNotificationService>(); // pending: revision checklists

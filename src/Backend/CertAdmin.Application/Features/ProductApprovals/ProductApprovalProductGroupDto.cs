@@ -1,6 +1,4 @@
 using System.ComponentModel.DataAnnotations;
-using CertAdmin.Application.Features.ProductApprovalStatuses;
-using CertAdmin.Application.Features.ApprovalTypes;
 
 namespace CertAdmin.Application.Features.ProductApprovals;
 
