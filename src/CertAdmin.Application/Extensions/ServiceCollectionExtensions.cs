@@ -2,19 +2,19 @@ using CertAdmin.Application.Authentication;
 using CertAdmin.Application.Features.Dashboard;
 using CertAdmin.Application.Features.Employees;
 using CertAdmin.Application.Features.EmailTemplateEditor;
-// using CertAdmin.Application.Features.Approvals.ExpireApprovals; // pending: revision portfolio
+using CertAdmin.Application.Features.Approvals.ExpireApprovals;
 using CertAdmin.Application.Features.Admin;
 using CertAdmin.Application.Features.AdminDiagnostics;
 using CertAdmin.Application.Features.Addresses;
 using CertAdmin.Application.Features.ApprovalDisciplines;
 using CertAdmin.Application.Features.AccessRequests;
-// using CertAdmin.Application.Features.ApprovalSnapshots; // pending: revision portfolio
-// using CertAdmin.Application.Features.ApprovalSnapshots.CreateMonthlyApprovalSnapshots; // pending: revision portfolio
+using CertAdmin.Application.Features.ApprovalSnapshots;
+using CertAdmin.Application.Features.ApprovalSnapshots.CreateMonthlyApprovalSnapshots;
 using CertAdmin.Application.Features.AuditEvents;
 using CertAdmin.Application.Features.Companies;
 using CertAdmin.Application.Features.ControlFees;
 using CertAdmin.Application.Features.Documents;
-// using CertAdmin.Application.Features.Documents.PublishDocument; // pending: revision portfolio
+using CertAdmin.Application.Features.Documents.PublishDocument;
 using CertAdmin.Application.Features.FollowUps;
 using CertAdmin.Application.Features.GridViewTemplates;
 using CertAdmin.Application.Features.Lookup;
@@ -61,15 +61,15 @@ public static class ServiceCollectionExtensions
         services.AddScoped<AdditionalEmailRecipientMutationService>();
         // services.AddScoped<AdminApprovalEmailPreviewService>(); // pending: notifications
         services.AddScoped<AdminDiagnosticsService>();
-        // services.AddScoped<CreateInitialApprovalSnapshotOperation>(); // pending: revision portfolio
+        services.AddScoped<CreateInitialApprovalSnapshotOperation>();
         services.AddScoped<AddressMutationService>();
         services.AddScoped<ApprovalDisciplineMutationService>();
         services.AddScoped<AuditEventFeedService>();
         services.AddScoped<CompanyMutationService>();
         services.AddScoped<ControlFeeMutationService>();
-        // services.AddScoped<PublishedDocumentFileReadService>(); // pending: revision portfolio
-        // services.AddScoped<DocumentUrlPublicationService>(); // pending: revision portfolio
-        // services.AddScoped<PublishedDocumentDeletionService>(); // pending: revision portfolio
+        services.AddScoped<PublishedDocumentFileReadService>();
+        services.AddScoped<DocumentUrlPublicationService>();
+        services.AddScoped<PublishedDocumentDeletionService>();
         services.AddScoped<EmployeeDetailsService>();
         services.AddScoped<FollowUpReadService>();
         services.AddScoped<FollowUpMutationService>();
@@ -142,15 +142,15 @@ public static class ServiceCollectionExtensions
         services.AddScoped<GridViewTemplateReadService>();
         services.AddScoped<GridViewTemplateMutationService>();
         services.AddScoped<RolePageSettingsService>();
-        // services.AddScoped<PublishDocumentUseCase>(); // pending: revision portfolio
+        services.AddScoped<PublishDocumentUseCase>();
         services.AddScoped<FileUploadService>();
         // services.AddScoped<ProductApprovalNotificationProcessingService>(); // pending: notifications
         // services.AddScoped<PersonApprovalNotificationProcessingService>(); // pending: notifications
-        // services.AddScoped<ExpireApprovalsUseCase>(); // pending: revision portfolio
-        // services.AddScoped<CreateMonthlyApprovalSnapshotsUseCase>(); // pending: revision portfolio
-        // services.AddScoped<ProductApprovalRevisionPortfolioWorkflowService>(); // pending: revision portfolio
-        // services.AddScoped<UpdateProductApprovalRevisionPortfolioUseCase>(); // pending: revision portfolio
-        // services.AddScoped<ApprovalControlUseCase>(); // pending: revision portfolio
+        services.AddScoped<ExpireApprovalsUseCase>();
+        services.AddScoped<CreateMonthlyApprovalSnapshotsUseCase>();
+        services.AddScoped<ProductApprovalRevisionPortfolioWorkflowService>();
+        services.AddScoped<UpdateProductApprovalRevisionPortfolioUseCase>();
+        services.AddScoped<ApprovalControlUseCase>();
         services.AddScoped<ProductApprovalSearchIndexMaintenanceService>();
         // services.AddScoped<RevisionChecklistDeletionService>(); // pending: revision checklists
         // services.AddScoped<RevisionChecklistEntryMutationService>(); // pending: revision checklists

@@ -26,6 +26,22 @@ public class ProductApproval
 
     public int? HeadOfResearchId { get; set; }
 
+    public int? RevisionOfficerId { get; set; }
+
+    public int? QualityAssurerId { get; set; }
+
+    public DateTime? RenewalSentDate { get; set; }
+
+    public DateTime? RenewalRecvDate { get; set; }
+
+    public RenewalIntent? RenewalIntent { get; set; }
+
+    public string? RevisionPortfolioComment { get; set; }
+
+    public RevisionPortfolioRoutingMode RevisionPortfolioRoutingMode { get; set; }
+
+    public string? RevisionPortfolioRoutingReason { get; set; }
+
     /// <summary>
     /// What moving the valid-to date to <paramref name="validToDate"/> means for the approval's extension record:
     /// a later date set while the approval is under revision extends it, from the current date to the new one.

@@ -98,7 +98,7 @@ public sealed class ProductApprovalRevisionPortfolioWorkflowService
             scope.Access,
             cancellationToken);
 
-        if (accessResult.Status != RevisionPortfolioMessageAccessResultStatus.Success)
+        if (accessResult.Status != RevisionPortfolioApprovalAccessStatus.Accessible)
         {
             return Result.NotFound<ProductApprovalRevisionPortfolioListDto>();
         }
@@ -146,7 +146,7 @@ public sealed class ProductApprovalRevisionPortfolioWorkflowService
             scope.Access,
             cancellationToken);
 
-        if (accessResult.Status != RevisionPortfolioMessageAccessResultStatus.Success)
+        if (accessResult.Status != RevisionPortfolioApprovalAccessStatus.Accessible)
         {
             return Result.NotFound<List<ProductApprovalRevisionPortfolioMessageDto>>();
         }
@@ -209,7 +209,7 @@ public sealed class ProductApprovalRevisionPortfolioWorkflowService
             scope.Access,
             cancellationToken);
 
-        if (accessResult.Status != RevisionPortfolioMessageAccessResultStatus.Success)
+        if (accessResult.Status != RevisionPortfolioApprovalAccessStatus.Accessible)
         {
             return Result.NotFound<ProductApprovalRevisionPortfolioMessageDto>();
         }
