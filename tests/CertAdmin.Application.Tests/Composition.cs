@@ -25,3 +25,33 @@ internal static class Composition
         return unitOfWork;
     }
 }
+
+/// <summary>
+/// The ports a test hands in: substitutes made on request, and given instances.
+/// </summary>
+internal sealed class Ports
+{
+    private readonly ServiceCollection services = new();
+
+    public T Add<T>() where T : class
+    {
+        var port = Substitute.For<T>();
+        services.AddSingleton(port);
+        return port;
+    }
+
+    public Ports With<T>(T instance) where T : class
+    {
+        services.AddSingleton(instance);
+        return this;
+    }
+
+    public T Resolve<T>() where T : notnull => Composition.Resolve<T>(target =>
+    {
+        foreach (var port in services)
+        {
+            target.Add(port);
+        }
+    });
+}
+

@@ -30,7 +30,7 @@ using CertAdmin.Application.Features.ProductApprovals.UpdateProductApproval;
 using CertAdmin.Application.Features.ProductGroups;
 using CertAdmin.Application.Features.Reports;
 using CertAdmin.Application.Features.RevisionChecklists;
-// using CertAdmin.Application.Features.RevisionChecklists.CreateRevisionChecklistEntries; // pending: revision checklists
+using CertAdmin.Application.Features.RevisionChecklists.CreateRevisionChecklistEntries;
 using CertAdmin.Application.Features.RolePageSettings;
 using CertAdmin.Application.Features.Users;
 // using CertAdmin.Application.Features.Applications.ApprovalHandoff; // pending: applications
@@ -57,7 +57,7 @@ public static class ServiceCollectionExtensions
         services.AddScoped<IAuthorizationEmployeeContextService, AuthorizationEmployeeContextService>();
         services.AddScoped<EmployeeRoleAssignmentPolicy>();
         // services.AddScoped<OutboxProcessingService>(); // pending: notifications
-        // services.AddScoped<RevisionChecklistNotificationEmailSender>(); // pending: revision checklists
+        services.AddScoped<RevisionChecklistNotificationEmailSender>();
         services.AddScoped<AdditionalEmailRecipientMutationService>();
         // services.AddScoped<AdminApprovalEmailPreviewService>(); // pending: notifications
         services.AddScoped<AdminDiagnosticsService>();
@@ -104,10 +104,10 @@ public static class ServiceCollectionExtensions
         services.AddScoped<ProjectMutationService>();
         // services.AddScoped<AllValidApprovalsPerYearService>(); // pending: dashboard
         services.AddScoped<RevisionChecklistEntryReadService>();
-        // services.AddScoped<RevisionChecklistReadService>(); // pending: revision checklists
-        // services.AddScoped<RevisionChecklistMutationService>(); // pending: revision checklists
-        // services.AddScoped<RevisionChecklistStateService>(); // pending: revision checklists
-        // services.AddScoped<RevisionChecklistAccessGuard>(); // pending: revision checklists
+        services.AddScoped<RevisionChecklistReadService>();
+        services.AddScoped<RevisionChecklistMutationService>();
+        services.AddScoped<RevisionChecklistStateService>();
+        services.AddScoped<RevisionChecklistAccessGuard>();
         services.AddScoped<RevisionChecklistTemplateReadService>();
         services.AddScoped<RevisionChecklistTemplateMutationService>();
         services.AddScoped<CurrentUserReadService>();
@@ -152,16 +152,16 @@ public static class ServiceCollectionExtensions
         services.AddScoped<UpdateProductApprovalRevisionPortfolioUseCase>();
         services.AddScoped<ApprovalControlUseCase>();
         services.AddScoped<ProductApprovalSearchIndexMaintenanceService>();
-        // services.AddScoped<RevisionChecklistDeletionService>(); // pending: revision checklists
-        // services.AddScoped<RevisionChecklistEntryMutationService>(); // pending: revision checklists
-        // services.AddScoped<HolderChecklistMessageNotificationService>(); // pending: revision checklists
-        // services.AddScoped<RevisionChecklistReminderService>(); // pending: revision checklists
-        // services.AddScoped<CreateRevisionChecklistEntriesUseCase>(); // pending: revision checklists
-        // services.AddScoped<RevisionPortfolioFiveYearChecklistCreationService>(); // pending: revision checklists
-        // services.AddScoped<RevisionPortfolioChecklistTemplateCreationService>(); // pending: revision checklists
-        // services.AddScoped<RevisionPortfolioChecklistCreationService>(); // pending: revision checklists
-        // services.AddScoped<IRevisionPortfolioChecklistCreationService>(provider => // pending: revision checklists
-            // provider.GetRequiredService<RevisionPortfolioChecklistCreationService>());
+        services.AddScoped<RevisionChecklistDeletionService>();
+        services.AddScoped<RevisionChecklistEntryMutationService>();
+        services.AddScoped<HolderChecklistMessageNotificationService>();
+        services.AddScoped<RevisionChecklistReminderService>();
+        services.AddScoped<CreateRevisionChecklistEntriesUseCase>();
+        services.AddScoped<RevisionPortfolioFiveYearChecklistCreationService>();
+        services.AddScoped<RevisionPortfolioChecklistTemplateCreationService>();
+        services.AddScoped<RevisionPortfolioChecklistCreationService>();
+        services.AddScoped<IRevisionPortfolioChecklistCreationService>(provider =>
+            provider.GetRequiredService<RevisionPortfolioChecklistCreationService>());
         // services.AddScoped<DashboardHomeCompositionService>(); // pending: dashboard
         // services.AddScoped<ProjectLeaderRevisionListService>(); // pending: dashboard
         // services.AddScoped<ProjectLeaderRecentActivityService>(); // pending: dashboard

@@ -1,3 +1,6 @@
 namespace CertAdmin.Domain.Model;
 
-public class RevisionChecklistSection;
+public class RevisionChecklistSection
+{
+    public RevisionChecklist RevisionChecklist { get; set; } = null!;
+}

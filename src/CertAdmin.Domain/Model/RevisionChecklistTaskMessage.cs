@@ -1,3 +1,6 @@
 namespace CertAdmin.Domain.Model;
 
-public class RevisionChecklistTaskMessage;
+public class RevisionChecklistTaskMessage
+{
+    public string? StorageKey { get; set; }
+}

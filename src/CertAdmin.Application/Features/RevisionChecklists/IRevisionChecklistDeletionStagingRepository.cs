@@ -4,7 +4,7 @@ namespace CertAdmin.Application.Features.RevisionChecklists;
 
 public interface IRevisionChecklistDeletionStagingRepository
 {
-    Task<(RevisionChecklist Checklist, bool HasDependentMessages, bool HasInternalMessages, bool HasExternalMessages, IReadOnlyList<string> StorageKeys)?> GetRevisionChecklistDeletionContextAsync(
+    Task<(RevisionChecklist Checklist, bool HasActivity, bool HasTaskHistory, bool HasResponsibilityHistory, IReadOnlyList<string> StorageKeys)?> GetRevisionChecklistDeletionContextAsync(
         int id,
         CancellationToken cancellationToken = default);
 
