@@ -1,7 +1,7 @@
 namespace CertAdmin.Application.Email;
 
 /// <summary>
-/// A template mail to send: the subject, the provider's template id and the template's data.
+/// A template mail to send: the subject, the provider's template id, the template's data and the copies.
 /// </summary>
 public sealed class EmailTemplateMessageOptions(string subject, string templateId)
 {
@@ -10,4 +10,7 @@ public sealed class EmailTemplateMessageOptions(string subject, string templateI
     public string TemplateId { get; } = templateId;
 
     public Dictionary<string, string> Data { get; init; } = [];
+
+    /// <summary>Who gets a copy.</summary>
+    public IReadOnlyList<string> CcMails { get; init; } = [];
 }

@@ -56,10 +56,8 @@ public static class ServiceCollectionExtensions
         services.AddScoped<DocumentMigrationStatusService>();
         services.AddScoped<IAuthorizationEmployeeContextService, AuthorizationEmployeeContextService>();
         services.AddScoped<EmployeeRoleAssignmentPolicy>();
-        // services.AddScoped<OutboxProcessingService>(); // pending: notifications
         services.AddScoped<RevisionChecklistNotificationEmailSender>();
         services.AddScoped<AdditionalEmailRecipientMutationService>();
-        // services.AddScoped<AdminApprovalEmailPreviewService>(); // pending: notifications
         services.AddScoped<AdminDiagnosticsService>();
         services.AddScoped<CreateInitialApprovalSnapshotOperation>();
         services.AddScoped<AddressMutationService>();
@@ -144,8 +142,8 @@ public static class ServiceCollectionExtensions
         services.AddScoped<RolePageSettingsService>();
         services.AddScoped<PublishDocumentUseCase>();
         services.AddScoped<FileUploadService>();
-        // services.AddScoped<ProductApprovalNotificationProcessingService>(); // pending: notifications
-        // services.AddScoped<PersonApprovalNotificationProcessingService>(); // pending: notifications
+        services.AddScoped<ProductApprovalNotificationProcessingService>();
+        services.AddScoped<PersonApprovalNotificationProcessingService>();
         services.AddScoped<ExpireApprovalsUseCase>();
         services.AddScoped<CreateMonthlyApprovalSnapshotsUseCase>();
         services.AddScoped<ProductApprovalRevisionPortfolioWorkflowService>();
@@ -167,11 +165,11 @@ public static class ServiceCollectionExtensions
         // services.AddScoped<ProjectLeaderRecentActivityService>(); // pending: dashboard
         services.AddScoped<LatestPublishedApprovalReadService>();
         services.AddScoped<DashboardExpiringApprovalService>();
-        // services.AddScoped<CurrentUserNotificationManagementService>(); // pending: notifications
-        // services.AddScoped<ApprovalTestMailService>(); // pending: notifications
+        services.AddScoped<CurrentUserNotificationManagementService>();
+        services.AddScoped<ApprovalTestMailService>();
         services.AddScoped<EmailTemplateReadService>();
         services.AddScoped<EmailTemplateMutationService>();
-        // services.AddScoped<NotificationEmailTemplateResolver>(); // pending: notifications
+        services.AddScoped<NotificationEmailTemplateResolver>();
 
         return services;
     }
