@@ -33,7 +33,7 @@ using CertAdmin.Application.Features.RevisionChecklists;
 using CertAdmin.Application.Features.RevisionChecklists.CreateRevisionChecklistEntries;
 using CertAdmin.Application.Features.RolePageSettings;
 using CertAdmin.Application.Features.Users;
-// using CertAdmin.Application.Features.Applications.ApprovalHandoff; // pending: applications
+using CertAdmin.Application.Features.Applications.ApprovalHandoff;
 // using CertAdmin.Application.Features.Applications.FollowUp; // pending: application workflow
 using CertAdmin.Application.Features.Applications.PersonApplications;
 using CertAdmin.Application.Features.Applications.Processing;
@@ -118,18 +118,18 @@ public static class ServiceCollectionExtensions
         // services.AddScoped<ProjectLeaderDashboardHomeRoleBuilder>(); // pending: dashboard
         // services.AddScoped<HeadOfResearchDashboardHomeRoleBuilder>(); // pending: dashboard
         // services.AddScoped<PersonCertificationDashboardHomeRoleBuilder>(); // pending: dashboard
-        // services.AddScoped<ApplicationSubmissionReadService>(); // pending: applications
-        // services.AddScoped<ApplicationSubmissionMutationService>(); // pending: applications
-        // services.AddScoped<ApplicationReviewWorkflowService>(); // pending: applications
-        // services.AddScoped<ApplicationExportService>(); // pending: applications
-        // services.AddScoped<ApplicationApprovalPrefillService>(); // pending: applications
-        // services.AddScoped<ApplicationFileReadService>(); // pending: applications
+        services.AddScoped<ApplicationSubmissionReadService>();
+        services.AddScoped<ApplicationSubmissionMutationService>();
+        services.AddScoped<ApplicationReviewWorkflowService>();
+        services.AddScoped<ApplicationExportService>();
+        services.AddScoped<ApplicationApprovalPrefillService>();
+        services.AddScoped<ApplicationFileReadService>();
         // services.AddScoped<ApplicationWorkflowReadService>(); // pending: application workflow
         // services.AddScoped<ApplicationWorkflowTaskNotificationService>(); // pending: application workflow
         // services.AddScoped<IApplicationWorkflowCommandService, ApplicationWorkflowCommandService>(); // pending: application workflow
         // services.AddScoped<IApplicationInternalWorkflowProcessor, ApplicationInternalWorkflowProcessor>(); // pending: application workflow
         // services.AddScoped<ApplicationInternalFileService>(); // pending: application workflow
-        // services.AddScoped<CreateApprovalFromApplicationUseCase>(); // pending: applications
+        services.AddScoped<CreateApprovalFromApplicationUseCase>();
         // services.AddScoped<PersonApplicationReadService>(); // pending: person applications
         // services.AddScoped<PersonApplicationCommandService>(); // pending: person applications
         // services.AddScoped<PersonApplicationIntakeProcessor>(); // pending: person applications

@@ -6,6 +6,11 @@ namespace CertAdmin.Application.Features.Applications.PersonApplications;
 
 public sealed class PersonApplicationCommandException : Exception
 {
+    public PersonApplicationCommandException(ResultFailure failure) : base(failure.Detail)
+    {
+        Failure = failure;
+    }
+
     public ResultFailure Failure { get; }
 }
 

@@ -1,5 +1,4 @@
 using System.ComponentModel.DataAnnotations;
-using CertAdmin.Application.Features.Applications.Workflow.Models;
 
 namespace CertAdmin.Application.Features.Applications.Workflow;
 
