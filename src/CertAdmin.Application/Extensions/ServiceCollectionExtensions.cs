@@ -100,7 +100,7 @@ public static class ServiceCollectionExtensions
         services.AddScoped<ProjectDetailsService>();
         services.AddScoped<ProjectApprovalRelationshipService>();
         services.AddScoped<ProjectMutationService>();
-        // services.AddScoped<AllValidApprovalsPerYearService>(); // pending: dashboard
+        services.AddScoped<AllValidApprovalsPerYearService>();
         services.AddScoped<RevisionChecklistEntryReadService>();
         services.AddScoped<RevisionChecklistReadService>();
         services.AddScoped<RevisionChecklistMutationService>();
@@ -113,11 +113,11 @@ public static class ServiceCollectionExtensions
         services.AddScoped<SearchWordValidationService>();
         services.AddScoped<SearchWordMutationService>();
         services.AddSingleton<IUserAuthCacheInvalidationService, UserAuthCacheInvalidationService>();
-        // services.AddScoped<AdministratorDashboardHomeRoleBuilder>(); // pending: dashboard
-        // services.AddScoped<SicDashboardHomeRoleBuilder>(); // pending: dashboard
-        // services.AddScoped<ProjectLeaderDashboardHomeRoleBuilder>(); // pending: dashboard
-        // services.AddScoped<HeadOfResearchDashboardHomeRoleBuilder>(); // pending: dashboard
-        // services.AddScoped<PersonCertificationDashboardHomeRoleBuilder>(); // pending: dashboard
+        services.AddScoped<AdministratorDashboardHomeRoleBuilder>();
+        services.AddScoped<SicDashboardHomeRoleBuilder>();
+        services.AddScoped<ProjectLeaderDashboardHomeRoleBuilder>();
+        services.AddScoped<HeadOfResearchDashboardHomeRoleBuilder>();
+        services.AddScoped<PersonCertificationDashboardHomeRoleBuilder>();
         services.AddScoped<ApplicationSubmissionReadService>();
         services.AddScoped<ApplicationSubmissionMutationService>();
         services.AddScoped<ApplicationReviewWorkflowService>();
@@ -160,9 +160,9 @@ public static class ServiceCollectionExtensions
         services.AddScoped<RevisionPortfolioChecklistCreationService>();
         services.AddScoped<IRevisionPortfolioChecklistCreationService>(provider =>
             provider.GetRequiredService<RevisionPortfolioChecklistCreationService>());
-        // services.AddScoped<DashboardHomeCompositionService>(); // pending: dashboard
-        // services.AddScoped<ProjectLeaderRevisionListService>(); // pending: dashboard
-        // services.AddScoped<ProjectLeaderRecentActivityService>(); // pending: dashboard
+        services.AddScoped<DashboardHomeCompositionService>();
+        services.AddScoped<ProjectLeaderRevisionListService>();
+        services.AddScoped<ProjectLeaderRecentActivityService>();
         services.AddScoped<LatestPublishedApprovalReadService>();
         services.AddScoped<DashboardExpiringApprovalService>();
         services.AddScoped<CurrentUserNotificationManagementService>();

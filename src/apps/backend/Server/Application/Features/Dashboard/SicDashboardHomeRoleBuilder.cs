@@ -104,7 +104,7 @@ public class SicDashboardHomeRoleBuilder
             ApprovalTypeCode = row.ApprovalTypeCode,
             DueDate = row.ValidToDate,
             Destination = DashboardHomeComposition.Destination(
-                DashboardDestinationKey.CertificationDetails,
+                DashboardDestinationKey.ApprovalsDetails,
                 new Dictionary<string, string> { ["id"] = row.Id.ToString(System.Globalization.CultureInfo.InvariantCulture) }),
             Severity = row.ValidToDate.HasValue && row.ValidToDate.Value <= now.Date.AddDays(_options.HighSeverityWindowDays) ? "high" : "medium"
         };
