@@ -130,9 +130,9 @@ public static class ServiceCollectionExtensions
         // services.AddScoped<IApplicationInternalWorkflowProcessor, ApplicationInternalWorkflowProcessor>(); // pending: application workflow
         // services.AddScoped<ApplicationInternalFileService>(); // pending: application workflow
         services.AddScoped<CreateApprovalFromApplicationUseCase>();
-        // services.AddScoped<PersonApplicationReadService>(); // pending: person applications
-        // services.AddScoped<PersonApplicationCommandService>(); // pending: person applications
-        // services.AddScoped<PersonApplicationIntakeProcessor>(); // pending: person applications
+        services.AddScoped<PersonApplicationReadService>();
+        services.AddScoped<PersonApplicationCommandService>();
+        services.AddScoped<PersonApplicationIntakeProcessor>();
         services.AddScoped<AccessRequestReviewService>();
         services.AddScoped<AccessRequestNotificationEmailSender>();
         services.AddScoped<CompanyContactManagementService>();

@@ -2,4 +2,9 @@ namespace CertAdmin.Domain.Utility;
 
 public enum PersonApplicationStage
 {
+    Received,
+    Approved,
+    Rejected,
+    SentToPublication,
+    Published
 }
