@@ -34,7 +34,7 @@ using CertAdmin.Application.Features.RevisionChecklists.CreateRevisionChecklistE
 using CertAdmin.Application.Features.RolePageSettings;
 using CertAdmin.Application.Features.Users;
 using CertAdmin.Application.Features.Applications.ApprovalHandoff;
-// using CertAdmin.Application.Features.Applications.FollowUp; // pending: application workflow
+using CertAdmin.Application.Features.Applications.FollowUp;
 using CertAdmin.Application.Features.Applications.PersonApplications;
 using CertAdmin.Application.Features.Applications.Processing;
 using CertAdmin.Application.Features.Applications.Workflow;
@@ -124,11 +124,11 @@ public static class ServiceCollectionExtensions
         services.AddScoped<ApplicationExportService>();
         services.AddScoped<ApplicationApprovalPrefillService>();
         services.AddScoped<ApplicationFileReadService>();
-        // services.AddScoped<ApplicationWorkflowReadService>(); // pending: application workflow
-        // services.AddScoped<ApplicationWorkflowTaskNotificationService>(); // pending: application workflow
-        // services.AddScoped<IApplicationWorkflowCommandService, ApplicationWorkflowCommandService>(); // pending: application workflow
-        // services.AddScoped<IApplicationInternalWorkflowProcessor, ApplicationInternalWorkflowProcessor>(); // pending: application workflow
-        // services.AddScoped<ApplicationInternalFileService>(); // pending: application workflow
+        services.AddScoped<ApplicationWorkflowReadService>();
+        services.AddScoped<ApplicationWorkflowTaskNotificationService>();
+        services.AddScoped<IApplicationWorkflowCommandService, ApplicationWorkflowCommandService>();
+        services.AddScoped<IApplicationInternalWorkflowProcessor, ApplicationInternalWorkflowProcessor>();
+        services.AddScoped<ApplicationInternalFileService>();
         services.AddScoped<CreateApprovalFromApplicationUseCase>();
         services.AddScoped<PersonApplicationReadService>();
         services.AddScoped<PersonApplicationCommandService>();

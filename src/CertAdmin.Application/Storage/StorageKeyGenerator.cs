@@ -47,6 +47,11 @@ public static partial class StorageKeyGenerator
         return $"prodoc-matrix/{matrixId}/{uniqueComponent}_{safeName}";
     }
 
+    public static string GenerateApplicationInternalFileKey(Guid applicationId, Guid attachmentId, string fileName)
+    {
+        return $"applications/{applicationId:N}/internal/{attachmentId:N}_{SanitizeFileName(fileName)}";
+    }
+
     private static string GenerateUniqueComponent()
     {
         return Guid.NewGuid().ToString("N");

@@ -16,5 +16,5 @@ public sealed record ApplicationStatusMutation(
     int? ProcessedApprovalId,
     int? ExpectedWorkflowVersion);
 
-/// <summary>Thrown when a submission's own workflow (a person application's) refuses a change.</summary>
+/// <summary>Thrown when an application's workflow refuses a change.</summary>
 public sealed class ApplicationWorkflowException(string message) : Exception(message);

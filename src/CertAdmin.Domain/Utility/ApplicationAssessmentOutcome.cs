@@ -2,4 +2,6 @@ namespace CertAdmin.Domain.Utility;
 
 public enum ApplicationAssessmentOutcome
 {
+    Supports = 1,
+    Opposes = 2
 }

@@ -2,4 +2,9 @@ namespace CertAdmin.Domain.Utility;
 
 public enum ApplicationInternalWorkflowStage
 {
+    Intake,
+    Assessment,
+    Decision,
+    Completed,
+    Rejected
 }

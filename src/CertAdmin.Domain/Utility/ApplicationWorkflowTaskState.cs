@@ -2,5 +2,6 @@ namespace CertAdmin.Domain.Utility;
 
 public enum ApplicationWorkflowTaskState
 {
+    Open = 0,
     Done = 1
 }
