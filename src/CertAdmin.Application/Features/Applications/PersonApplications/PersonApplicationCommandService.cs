@@ -76,7 +76,7 @@ public sealed class PersonApplicationCommandService(
         }
 
         var employee = resolution.Value.Employee;
-        var current = await PersonApplicationReadService.ReadDetailAsync(query, id, employee, cancellationToken);
+        var current = await query.GetDetailSourceAsync(id, ApplicationReadAccessScope.For(employee), cancellationToken);
         if (current is null)
         {
             return Result.NotFound<PersonApplicationDetailDto>("The requested resource was not found.");
@@ -87,7 +87,7 @@ public sealed class PersonApplicationCommandService(
             return Result.Forbidden<PersonApplicationDetailDto>("Bare personsertifisering kan behandle personsøknader.");
         }
 
-        if (!current.Capabilities.Contains(capability))
+        if (!PersonApplicationRules.Capabilities(current, employee).Contains(capability))
         {
             return Result.Conflict<PersonApplicationDetailDto>("Søknaden kan ikke behandles slik i sitt nåværende steg.");
         }
