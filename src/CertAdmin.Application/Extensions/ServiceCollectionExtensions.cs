@@ -42,7 +42,9 @@ using CertAdmin.Application.Features.Applications;
 using CertAdmin.Application.Features.WordList;
 using CertAdmin.Application.Common.Outbox;
 using CertAdmin.Application.Storage;
+using CertAdmin.Application.Email;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Options;
 
 namespace CertAdmin.Application;
 
@@ -170,6 +172,8 @@ public static class ServiceCollectionExtensions
         services.AddScoped<EmailTemplateReadService>();
         services.AddScoped<EmailTemplateMutationService>();
         services.AddScoped<NotificationEmailTemplateResolver>();
+        services.AddSingleton<IValidateOptions<CertificateMailOptions>, NotificationLeadTimeOptionsValidation>();
+        services.AddSingleton<IValidateOptions<PersonCertificateMailOptions>, NotificationLeadTimeOptionsValidation>();
 
         return services;
     }

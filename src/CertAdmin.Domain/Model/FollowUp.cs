@@ -40,11 +40,13 @@ public class FollowUp
             yield break;
         }
 
-        var stepMonths = Math.Max(1, 12 * interval / frequency);
         var start = issuedDate?.Date ?? new DateTime(year, 1, 1);
         for (var step = issuedDate is null ? 0 : 1; ; step++)
         {
-            var date = start.AddMonths(step * stepMonths);
+            // The step's place in its period in months: the whole months, then the rest as a part of the month after.
+            var months = 12L * interval * (step % frequency);
+            var monthStart = start.AddYears(step / frequency * interval).AddMonths((int)(months / frequency));
+            var date = monthStart.AddTicks((monthStart.AddMonths(1) - monthStart).Ticks * (months % frequency) / frequency).Date;
             if (date.Year > year)
             {
                 yield break;

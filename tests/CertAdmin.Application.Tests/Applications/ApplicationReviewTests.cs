@@ -75,14 +75,17 @@ public class ApplicationReviewTests
     }
 
     [Fact]
-    public async Task Sic_steps_refuse_other_roles_and_metadata_refuses_unknown_product_groups()
+    public async Task Sic_steps_refuse_other_roles_and_metadata_refuses_unknown_product_groups_and_passes_each_once()
     {
         review.FindExistingProductGroupIdsAsync(Arg.Any<IReadOnlyCollection<int>>()).Returns([1]);
+        review.ExecuteUpdateReviewMetadataAsync(Id, Arg.Any<ApplicationReviewMetadataPatchDto>()).Returns(Written());
         review.ExecuteArchiveAsync(Id, 7, Arg.Any<ApplicationWorkflowVersionRequestDto>(), Arg.Any<DateTime>()).Returns(Written());
         review.ExecuteRestoreAsync(Id, 7, Arg.Any<ApplicationWorkflowVersionRequestDto>(), Arg.Any<DateTime>()).Returns(Written(ApplicationWorkflowWriteStatus.NotFound));
         var service = ports.Resolve<ApplicationReviewWorkflowService>();
 
         Assert.Equal("Fant ikke produktgrupper med ID: 2.", ((Result<ApplicationSubmissionDetailDto>.Failed)await service.UpdateReviewMetadataAsync(Id, new() { ProductGroupIds = [1, 2] }, default)).Failure.Detail);
+        Assert.IsType<Result<ApplicationSubmissionDetailDto>.Succeeded>(await service.UpdateReviewMetadataAsync(Id, new() { ProductGroupIds = [1, 1] }, default));
+        await review.Received(1).ExecuteUpdateReviewMetadataAsync(Id, Arg.Is<ApplicationReviewMetadataPatchDto>(p => p.ProductGroupIds.SequenceEqual(new[] { 1 })));
         Assert.IsType<Result<ApplicationSubmissionDetailDto>.Succeeded>(await service.ArchiveAsync(Id, new(), default));
         Assert.IsType<ResultFailure.NotFoundFailure>(((Result<ApplicationSubmissionDetailDto>.Failed)await service.RestoreAsync(Id, new(), default)).Failure);
         Assert.IsType<ResultFailure.ValidationFailure>(((Result<ApplicationSubmissionDetailDto>.Failed)await service.RejectAsync(Id, new(), default)).Failure);

@@ -66,7 +66,7 @@ public class ApplicationTests
     }
 
     [Fact]
-    public void Scopes_follow_the_roles_and_capabilities_the_assignment()
+    public void Scopes_follow_the_roles_and_capabilities_the_assignment_and_the_acting_services_roles()
     {
         var headOfResearch = ApplicationReadAccessScope.For(new CurrentEmployeeContext(3, ["Forskningsleder"], null));
         var projectLeader = ApplicationReadAccessScope.For(new CurrentEmployeeContext(4, ["Prosjektleder"], 3));
@@ -77,6 +77,9 @@ public class ApplicationTests
         var assigned = ApplicationWorkflowProjection.ApplyCapabilities(Detail(headOfResearchId: 3), headOfResearch).Workflow.Capabilities;
         Assert.True(assigned is { CanForwardToProjectLeaders: true, CanReturnToSic: true, CanEditReviewMetadata: false, CanCreateApproval: false });
         Assert.False(ApplicationWorkflowProjection.ApplyCapabilities(Detail(headOfResearchId: 5), headOfResearch).Workflow.Capabilities.CanReturnToSic);
+        var administrator = ApplicationReadAccessScope.For(new CurrentEmployeeContext(1, ["Administrator"], null));
+        Assert.True(ApplicationWorkflowProjection.ApplyCapabilities(Detail(), administrator).Workflow.Capabilities is
+            { CanForwardToHeadOfResearch: false, CanReject: false, CanArchive: false, CanCreateApproval: false, CanLinkApproval: true });
     }
 
     [Fact]

@@ -88,13 +88,13 @@ public class ExpiryAndDocumentTests
     }
 
     [Fact]
-    public async Task Only_an_absolute_url_is_published()
+    public async Task Only_an_absolute_url_is_published_as_given()
     {
         var service = Resolve<DocumentUrlPublicationService>();
 
-        Assert.IsType<Result.Succeeded>(await service.PublishAsync(5, "https://sintef.no/sertifikat/5", default));
+        Assert.IsType<Result.Succeeded>(await service.PublishAsync(5, "https://sintef.no/a%20b%2Fc", default));
         Assert.IsType<ResultFailure.ValidationFailure>(((Result.Failed)await service.PublishAsync(5, "/sertifikat/5", default)).Failure);
-        await urls.Received(1).PublishAsync(5, "https://sintef.no/sertifikat/5", default);
+        await urls.Received(1).PublishAsync(5, "https://sintef.no/a%20b%2Fc", default);
     }
 
     [Fact]

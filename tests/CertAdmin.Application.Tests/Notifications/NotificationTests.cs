@@ -8,6 +8,7 @@ using CertAdmin.Application.Features.PersonApprovals;
 using CertAdmin.Application.Features.Persons;
 using CertAdmin.Application.Features.ProductApprovals;
 using CertAdmin.Domain.Utility;
+using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging.Abstractions;
 using Microsoft.Extensions.Options;
 using Microsoft.Extensions.Time.Testing;
@@ -162,5 +163,20 @@ public class NotificationTests
         Assert.Equal(MailDeliveryMode.Override, ModeOf("override", "test@sintef.no"));
         environment.IsProduction().Returns(true);
         Assert.Equal(MailDeliveryMode.Live, ModeOf("Live"));
+    }
+
+    [Fact]
+    public void Mail_options_are_refused_when_read_if_a_configured_mail_type_has_no_or_a_negative_lead_time()
+    {
+        var provider = new ServiceCollection().AddApplication()
+            .Configure<CertificateMailOptions>(o => o.Templates.TechnicalApprovalReminder = new() { TemplateId = "d-1" })
+            .Configure<PersonCertificateMailOptions>(o => o.Templates.RenewalReminder = new() { LeadTimeMonths = -1 })
+            .BuildServiceProvider();
+
+        var product = Assert.Throws<OptionsValidationException>(() => provider.GetRequiredService<IOptions<CertificateMailOptions>>().Value);
+        var person = Assert.Throws<OptionsValidationException>(() => provider.GetRequiredService<IOptions<PersonCertificateMailOptions>>().Value);
+
+        Assert.StartsWith("CertMail:Templates:TechnicalApprovalReminder:LeadTimeMonths is missing.", product.Failures.Single());
+        Assert.StartsWith("PersonCertMail:Templates:RenewalReminder:LeadTimeMonths is -1.", person.Failures.Single());
     }
 }

@@ -96,6 +96,8 @@ public class FollowUpTests
         Assert.Equal([new DateTime(2027, 5, 1)], FollowUp.GetPlannedDates(1, 1, 2, new DateTime(2021, 5, 1), 2027));
         Assert.Equal([new DateTime(2026, 1, 1)], FollowUp.GetPlannedDates(1, 1, 1, null, 2026));
         Assert.Empty(FollowUp.GetPlannedDates(0, 1, 1, null, 2026));
+        Assert.Equal(5, FollowUp.GetPlannedDates(1, frequency: 5, interval: 1, null, 2026).Count());
+        Assert.Equal(24, FollowUp.GetPlannedDates(1, frequency: 24, interval: 1, null, 2026).Distinct().Count());
     }
 
     [Fact]

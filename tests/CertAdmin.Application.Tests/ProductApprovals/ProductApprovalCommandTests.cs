@@ -55,6 +55,7 @@ public class ProductApprovalCommandTests
         await repository.Received(1).GetReferenceStateAsync(Arg.Is<ProductApprovalReferenceQuery>(q =>
             q.ApprovalId == null && q.CompanyIds.SequenceEqual(new[] { 5 }) && q.ProductGroupIds.SequenceEqual(new[] { 8 })), default);
         await repository.DidNotReceiveWithAnyArgs().EnsureNumberIsAvailableAsync(default, default!, default, default);
+        await repository.Received(1).AddAsync(added, Arg.Is<ProductApprovalCreateRelationValues>(r => r.ProductGroupIds.SequenceEqual(new[] { 8 })), default);
         await events.Received(1).PublishApprovalUpdateEventAsync(41, default);
         var queued = await Resolve<IProductApprovalIndexingQueue>().ReadAllAsync(default).FirstAsync();
         Assert.Equal(new ProductApprovalIndexingWorkItem(41, "ProductApprovalCreate"), queued);
@@ -110,6 +111,25 @@ public class ProductApprovalCommandTests
         await repository.Received(1).EnsureNumberIsAvailableAsync(ApprovalTypeId.TE, "TE-1", 9, default);
         await events.Received(1).PublishApprovalUpdateEventAsync(11, default);
         await events.Received(1).PublishApprovalUpdateEventAsync(9, default);
+    }
+
+    [Fact]
+    public async Task Update_keeps_an_allocated_number_and_refuses_a_blank_typed_one()
+    {
+        var allocated = new ProductApproval { ApprovalTypeId = ApprovalTypeId.VA, Number = "VA-501" };
+        repository.GetByIdAsync(9, default).Returns(allocated);
+        repository.GetByIdAsync(10, default).Returns(new ProductApproval { ApprovalTypeId = ApprovalTypeId.ND, Number = "ND-3" });
+        repository.SaveAsync(default!, default!, default, default!, default!, default).ReturnsForAnyArgs(Result.Success(new ProductApprovalUpdateMutation(9, [])));
+        var service = Resolve<UpdateProductApprovalUseCase>();
+
+        await service.ExecuteAsync(new UpdateProductApprovalCommand(9, new ProductApprovalUpdateDto { ApprovalStatusId = 1 }), default);
+        var blank = (Result<ProductApprovalDto>.Failed)await service.ExecuteAsync(
+            new UpdateProductApprovalCommand(10, new ProductApprovalUpdateDto { Number = "   ", ApprovalStatusId = 1 }), default);
+
+        Assert.Equal("VA-501", allocated.Number);
+        Assert.Equal("Godkjenningsnummer må fylles ut.", blank.Failure.Detail);
+        await repository.Received(1).SaveAsync(allocated, Arg.Any<ProductApprovalUpdateRelationValues>(), 7, Arg.Any<ProductApprovalStatusPropagation>(),
+            Arg.Any<ProductApprovalValidToExtensionChange>(), default);
     }
 
     [Fact]

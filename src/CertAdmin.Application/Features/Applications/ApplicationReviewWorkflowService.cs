@@ -35,7 +35,12 @@ public sealed class ApplicationReviewWorkflowService(
             return Result.ValidationFailed<ApplicationSubmissionDetailDto>($"Fant ikke produktgrupper med ID: {string.Join(", ", unknown)}.");
         }
 
-        return ToResult(await repository.ExecuteUpdateReviewMetadataAsync(id, patch, cancellationToken));
+        var distinctPatch = new ApplicationReviewMetadataPatchDto
+        {
+            ExpectedWorkflowVersion = patch.ExpectedWorkflowVersion,
+            ProductGroupIds = requested,
+        };
+        return ToResult(await repository.ExecuteUpdateReviewMetadataAsync(id, distinctPatch, cancellationToken));
     }
 
     public async Task<Result<ApplicationSubmissionDetailDto>> ForwardToHeadOfResearchAsync(

@@ -6,13 +6,14 @@ namespace CertAdmin.Application.Features.Applications;
 /// <summary>
 /// Which applications an employee may read: all of them for Administrator and SIC-medarbeider; the product
 /// applications assigned to them for heads of research and project leaders; the person applications for
-/// person certification.
+/// person certification. Only SIC-medarbeider runs the product applications' review.
 /// </summary>
 public sealed record ApplicationReadAccessScope(
     int? EmployeeId,
     bool ReadsAllApplications,
     ApplicationProductReadScope ProductScope,
-    bool ReadsPersonApplications)
+    bool ReadsPersonApplications,
+    bool RunsReview = false)
 {
     public static readonly ApplicationReadAccessScope None = new(null, false, ApplicationProductReadScope.None, false);
 
@@ -27,7 +28,8 @@ public sealed record ApplicationReadAccessScope(
         var readsAll = Has("Administrator") || Has("SIC-medarbeider");
         var productScope = (Has("Forskningsleder") ? ApplicationProductReadScope.AssignedHeadOfResearch : ApplicationProductReadScope.None)
             | (Has("Prosjektleder") ? ApplicationProductReadScope.AssignedProjectLeader : ApplicationProductReadScope.None);
-        return new ApplicationReadAccessScope(employee.EmployeeId, readsAll, productScope, readsAll || Has("Personsertifisering"));
+        return new ApplicationReadAccessScope(employee.EmployeeId, readsAll, productScope, readsAll || Has("Personsertifisering"),
+            Has("SIC-medarbeider"));
     }
 
     /// <summary>Whether the employee is the application's assigned head of research.</summary>
@@ -38,9 +40,9 @@ public sealed record ApplicationReadAccessScope(
 }
 
 /// <summary>
-/// What the current reader may do with an application: SIC (and Administrator) run the review and the
-/// approval link while the application is not archived; the assigned head of research forwards it to
-/// project leaders or returns it to SIC.
+/// What the current reader may do with an application: SIC runs the review, and SIC and Administrator the
+/// approval link, while the application is not archived; the assigned head of research forwards it to
+/// project leaders or returns it to SIC. Each flag follows the rule of the service that carries out the action.
 /// </summary>
 public static class ApplicationWorkflowProjection
 {
@@ -48,7 +50,8 @@ public static class ApplicationWorkflowProjection
     {
         var workflow = detail.Workflow;
         var open = detail.ArchivedAt is null;
-        var sic = scope.ReadsAllApplications && open;
+        var sic = scope.RunsReview && open;
+        var linksApprovals = scope.ReadsAllApplications && open;
         var inSicReview = workflow.AssignedHeadOfResearch is null && workflow.AssignedProjectLeaders.Count == 0;
         var headOfResearch = open && scope.IsAssignedHeadOfResearch(workflow.AssignedHeadOfResearch?.EmployeeId);
         workflow.Capabilities = new ApplicationWorkflowCapabilitiesDto
@@ -60,10 +63,10 @@ public static class ApplicationWorkflowProjection
             CanReturnToHeadOfResearch = sic && workflow.AssignedHeadOfResearch is not null,
             CanReject = sic,
             CanArchive = sic,
-            CanRestore = scope.ReadsAllApplications && !open,
+            CanRestore = scope.RunsReview && !open,
             CanCreateApproval = sic && inSicReview && detail.ProcessedApprovalId is null,
-            CanLinkApproval = sic && inSicReview && detail.ProcessedApprovalId is null,
-            CanUnlinkApproval = sic && detail.ProcessedApprovalId is not null
+            CanLinkApproval = linksApprovals && inSicReview && detail.ProcessedApprovalId is null,
+            CanUnlinkApproval = linksApprovals && detail.ProcessedApprovalId is not null
         };
         return detail;
     }

@@ -27,7 +27,7 @@ public sealed class DocumentUrlPublicationService(IDocumentUrlRepository reposit
             return Result.ValidationFailed("Lenken må være en fullstendig URL.");
         }
 
-        await repository.PublishAsync(approvalId, absoluteUrl.ToString(), cancellationToken);
+        await repository.PublishAsync(approvalId, absoluteUrl.AbsoluteUri, cancellationToken);
         return Result.Success();
     }
 }

@@ -96,8 +96,10 @@ public static class ProductApprovalCommandMapping
     }
 
     public static ProductApprovalUpdateRelationValues CreateRelations(ProductApprovalUpdateDto request) =>
-        new(request.Products, request.ProductGroupIds, request.ProductStandardIds, request.CprGroupIds);
+        new(request.Products, request.ProductGroupIds.Distinct().ToList(), request.ProductStandardIds.Distinct().ToList(),
+            request.CprGroupIds.Distinct().ToList());
 
     public static ProductApprovalCreateRelationValues CreateRelations(ProductApprovalCreateDto request) =>
-        new(request.Products, request.ProductGroupIds, request.ProductStandardIds, request.CprGroupIds);
+        new(request.Products, request.ProductGroupIds.Distinct().ToList(), request.ProductStandardIds.Distinct().ToList(),
+            request.CprGroupIds.Distinct().ToList());
 }

@@ -77,7 +77,14 @@ public sealed class UpdateProductApprovalUseCase
 
                 var currentEmployee = currentEmployeeResolution.Value.Employee;
 
-                var normalizedNumber = ProductApprovalNumberPolicy.Normalize(request.Number);
+                var normalizedNumber = ProductApprovalNumberPolicy.IsDatabaseAllocated(productApproval.ApprovalTypeId)
+                    ? productApproval.Number
+                    : ProductApprovalNumberPolicy.Normalize(request.Number);
+                if (normalizedNumber.Length == 0)
+                {
+                    return Result.ValidationFailed<ProductApprovalUpdateMutation>("Godkjenningsnummer må fylles ut.");
+                }
+
                 var statusPropagation = ProductApprovalStatusPropagation.Capture(
                     productApproval.ApprovalStatusId,
                     productApproval.UnderRevision,
