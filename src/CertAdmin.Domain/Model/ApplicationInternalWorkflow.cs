@@ -53,11 +53,13 @@ public class ApplicationInternalWorkflow
     }
 
     public IReadOnlyList<ApplicationAssessment> AssignAssessments(
-        IEnumerable<(int ProjectLeaderId, string? SubjectArea, string? Question, bool IsRequired, DateTime? DueDate)> assignments)
+        IEnumerable<(int ProjectLeaderId, string? SubjectArea, string? Question, bool IsRequired, DateTime? DueDate)> assignments,
+        string? reason = null)
     {
         Require(Stage == ApplicationInternalWorkflowStage.Assessment, "Assessments are assigned while the application is assessed.");
         var assigned = assignments.Select(a => new ApplicationAssessment(a.ProjectLeaderId, a.SubjectArea, a.Question, a.IsRequired, a.DueDate)).ToList();
         Assessments.AddRange(assigned);
+        LastReason = reason;
         return assigned;
     }
 
@@ -76,6 +78,24 @@ public class ApplicationInternalWorkflow
     {
         assessment.Submit(projectLeaderId, outcome, rationale, conditions, evidenceIds, now);
         EvidenceVersion++;
+    }
+
+    public void ReopenAssessment(ApplicationAssessment assessment, string reason, DateTime? dueDate)
+    {
+        assessment.Reopen(dueDate);
+        LastReason = reason;
+    }
+
+    public void ReassignAssessment(ApplicationAssessment assessment, int projectLeaderId, string reason, DateTime? dueDate)
+    {
+        assessment.Reassign(projectLeaderId, dueDate);
+        LastReason = reason;
+    }
+
+    public void SetAssessmentDueDate(ApplicationAssessment assessment, string reason, DateTime? dueDate)
+    {
+        assessment.SetDueDate(dueDate);
+        LastReason = reason;
     }
 
     /// <summary>
@@ -209,6 +229,9 @@ public class ApplicationAssessment(int projectLeaderId, string? subjectArea, str
     public DateTime? SubmittedAt { get; private set; }
     public string? Note { get; private set; }
 
+    /// <summary>When the head of research looks at the assessment again after asking for clarification.</summary>
+    public DateTime? NextReviewDate { get; private set; }
+
     public void SaveDraft(int projectLeaderId, string? rationale, string? conditions, IReadOnlyList<Guid> evidenceIds)
     {
         RequireOwnOpen(projectLeaderId);
@@ -224,10 +247,10 @@ public class ApplicationAssessment(int projectLeaderId, string? subjectArea, str
         Move(ApplicationAssessmentState.Submitted);
     }
 
-    public void RequestClarification(string question)
+    public void RequestClarification(string question, DateTime? nextReviewDate = null)
     {
         RequireState(ApplicationAssessmentState.Submitted);
-        Note = question;
+        (Note, NextReviewDate) = (question, nextReviewDate);
         Move(ApplicationAssessmentState.ClarificationRequested);
     }
 

@@ -152,6 +152,51 @@ public class ApplicationWorkflowTests
     }
 
     [Fact]
+    public async Task Follow_up_commands_need_the_follow_ups_coordinator_and_a_future_contact_adds_no_follow_up()
+    {
+        var service = Service();
+        var others = workflow.CreateFollowUp(11, "Spørsmål", Sic, [], null);
+        workflow.CreateFollowUp(Sic, "Eget", Sic, [], null);
+
+        Assert.IsType<ResultFailure.ForbiddenFailure>(Failure(await service.RecordFollowUpContactAsync(Id, others.Id, new(Metadata(), 0, "Telefon", Now, "Ref", Now))));
+        Assert.IsType<ResultFailure.ForbiddenFailure>(Failure(await service.RecordFollowUpReceiptAsync(Id, others.Id, new(Metadata(), 0, "E-post", Now, "Ref", null, []))));
+        Assert.IsType<ResultFailure.ForbiddenFailure>(Failure(await service.CancelFollowUpAsync(Id, others.Id, new(Metadata(), 0, null))));
+        Assert.IsType<ResultFailure.ValidationFailure>(Failure(await service.CreateFollowUpAsync(Id, new(Metadata(), "Ny", Sic, [], null, "Telefon", Now.AddDays(1)))));
+        Assert.Equal((0, 2), (others.Version, workflow.FollowUps.Count));
+    }
+
+    [Fact]
+    public async Task Assessment_commands_keep_reasons_trimmed_texts_and_the_review_date_and_return_for_review_mails_the_reopened_leaders()
+    {
+        var service = Service();
+        workflow.CompleteIntake(HeadOfResearch, new ApplicationReviewedData(10, null, null, null, null, [], ApprovalTypeId.TE), null);
+        SignedIn(HeadOfResearch, "Forskningsleder");
+        Value(await service.AssignAssessmentsAsync(Id, new(Metadata(), [new(ProjectLeader, null, null, true, null)], "Fordeling")));
+        var assessment = workflow.Assessments.Single();
+        Assert.Equal("Fordeling", workflow.LastReason);
+        Value(await service.SetAssessmentDueDateAsync(Id, assessment.Id, new(Metadata(assessment), Now.AddDays(9), "Ferie")));
+        Assert.Equal("Ferie", workflow.LastReason);
+
+        SignedIn(ProjectLeader, "Prosjektleder");
+        Value(await service.SubmitAssessmentAsync(Id, assessment.Id, new(Metadata(assessment), ApplicationAssessmentOutcome.Supports, " Tåler 60 min ", null, [])));
+        SignedIn(HeadOfResearch, "Forskningsleder");
+        Value(await service.RequestAssessmentClarificationAsync(Id, assessment.Id, new(Metadata(assessment), "Hvorfor?", Now.AddDays(5))));
+        Value(await service.ResolveAssessmentClarificationAsync(Id, assessment.Id, new(Metadata(assessment), "Derfor", false)));
+        Assert.Equal(("Tåler 60 min", Now.AddDays(5)), (assessment.Rationale, assessment.NextReviewDate));
+        Value(await service.ReopenAssessmentAsync(Id, assessment.Id, new(Metadata(assessment), "Mer dokumentasjon", null)));
+        Assert.Equal("Mer dokumentasjon", workflow.LastReason);
+
+        workflow.SubmitAssessment(assessment, ProjectLeader, ApplicationAssessmentOutcome.Supports, "Ok", null, [], Now);
+        Value(await service.SubmitRecommendationAsync(Id, new(Metadata(), ApplicationResearchRecommendationOutcome.ApproveOpinion, " Anbefales ", null,
+            [assessment.SubmissionId!.Value], new Dictionary<Guid, string>(), workflow.EvidenceVersion, false)));
+        Assert.Equal("Anbefales", workflow.Recommendation!.Summary);
+        SignedIn(Sic, "SIC-medarbeider");
+        mail.ClearReceivedCalls();
+        Value(await service.ReturnForReviewAsync(Id, new(Metadata(), "Se igjen", [assessment.Id])));
+        await mail.Received(1).SendAsync(new ApplicationWorkflowEmailMessage(Id, "Ansatt 3", "3@sintef.no"));
+    }
+
+    [Fact]
     public async Task Commands_are_refused_while_writes_are_off_without_the_capability_or_on_a_stale_version_and_replayed_by_operation_id()
     {
         var service = Service();
@@ -189,7 +234,7 @@ public class ApplicationWorkflowTests
         var assessment = workflow.AssignAssessments([(ProjectLeader, null, null, true, null)])[0];
         Assert.IsType<ResultFailure.ValidationFailure>(Failure(await service.ReassignAssessmentAsync(Id, assessment.Id, new(Metadata(assessment), 9, "Bytte", null))));
         Value(await service.ReassignAssessmentAsync(Id, assessment.Id, new(Metadata(assessment), OtherLeader, "Bytte", null)));
-        Assert.Equal((OtherLeader, 1), (assessment.ProjectLeaderId, assessment.AssignmentRevision));
+        Assert.Equal((OtherLeader, 1, "Bytte"), (assessment.ProjectLeaderId, assessment.AssignmentRevision, workflow.LastReason));
         await mail.DidNotReceive().SendAsync(Arg.Is<ApplicationWorkflowEmailMessage>(m => m.RecipientName == "Ansatt 4"));
 
         workflow.SubmitAssessment(assessment, OtherLeader, ApplicationAssessmentOutcome.Supports, "Ok", null, [], Now);

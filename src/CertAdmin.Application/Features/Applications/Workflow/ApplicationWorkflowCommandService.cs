@@ -57,7 +57,8 @@ public sealed class ApplicationWorkflowCommandService(
             }
 
             await RequireEligibleProjectLeadersAsync(actorId, command.Assignments.Select(a => a.ProjectLeaderId), nameof(command.Assignments), token);
-            var assigned = workflow.AssignAssessments(command.Assignments.Select(a => (a.ProjectLeaderId, a.SubjectArea, a.Question, a.IsRequired, a.DueDate)));
+            var assigned = workflow.AssignAssessments(
+                command.Assignments.Select(a => (a.ProjectLeaderId, a.SubjectArea, a.Question, a.IsRequired, a.DueDate)), command.Reason);
             return [.. assigned.Select(a => a.ProjectLeaderId)];
         }, cancellationToken);
 
@@ -71,20 +72,20 @@ public sealed class ApplicationWorkflowCommandService(
     public Task<Result<ApplicationWorkflowCommandResult>> SubmitAssessmentAsync(Guid id, Guid assessmentId, SubmitApplicationAssessmentCommand command, CancellationToken cancellationToken = default) =>
         RunAssessmentAsync(id, assessmentId, command.Metadata, ApplicationWorkflowCapability.SubmitOwnAssessment, (workflow, assessment, actorId, now) =>
         {
-            Required(command.Rationale, nameof(command.Rationale));
+            var rationale = Required(command.Rationale, nameof(command.Rationale));
             if (!Enum.IsDefined(command.Outcome))
             {
                 throw Invalid(nameof(command.Outcome), "The outcome is invalid.");
             }
 
-            workflow.SubmitAssessment(assessment, actorId, command.Outcome, command.Rationale, command.Conditions, command.EvidenceIds, now);
+            workflow.SubmitAssessment(assessment, actorId, command.Outcome, rationale, command.Conditions, command.EvidenceIds, now);
             return Notify(workflow.AssignedHeadOfResearchId);
         }, cancellationToken);
 
     public Task<Result<ApplicationWorkflowCommandResult>> RequestAssessmentClarificationAsync(Guid id, Guid assessmentId, RequestApplicationAssessmentClarificationCommand command, CancellationToken cancellationToken = default) =>
         RunAssessmentAsync(id, assessmentId, command.Metadata, ApplicationWorkflowCapability.RequestAssessmentClarification, (_, assessment, _, _) =>
         {
-            assessment.RequestClarification(Required(command.Question, nameof(command.Question)));
+            assessment.RequestClarification(Required(command.Question, nameof(command.Question)), command.NextReviewDate);
             return [assessment.ProjectLeaderId];
         }, cancellationToken);
 
@@ -96,10 +97,9 @@ public sealed class ApplicationWorkflowCommandService(
         }, cancellationToken);
 
     public Task<Result<ApplicationWorkflowCommandResult>> ReopenAssessmentAsync(Guid id, Guid assessmentId, ReopenApplicationAssessmentCommand command, CancellationToken cancellationToken = default) =>
-        RunAssessmentAsync(id, assessmentId, command.Metadata, ApplicationWorkflowCapability.ReopenAssessment, (_, assessment, _, _) =>
+        RunAssessmentAsync(id, assessmentId, command.Metadata, ApplicationWorkflowCapability.ReopenAssessment, (workflow, assessment, _, _) =>
         {
-            Required(command.Reason, nameof(command.Reason));
-            assessment.Reopen(command.DueDate);
+            workflow.ReopenAssessment(assessment, Required(command.Reason, nameof(command.Reason)), command.DueDate);
             return [assessment.ProjectLeaderId];
         }, cancellationToken);
 
@@ -114,30 +114,30 @@ public sealed class ApplicationWorkflowCommandService(
         RunAsync(id, command.Metadata.ExpectedWorkflowVersion, command.Metadata.ClientOperationId, ApplicationWorkflowCapability.ReassignAssessment,
             async (_, workflow, actorId, _, token) =>
             {
-                Required(command.Reason, nameof(command.Reason));
+                var reason = Required(command.Reason, nameof(command.Reason));
                 await RequireEligibleProjectLeadersAsync(actorId, [command.NewProjectLeaderId], nameof(command.NewProjectLeaderId), token);
-                workflow.Assessment(assessmentId, command.Metadata.ExpectedAssessmentVersion).Reassign(command.NewProjectLeaderId, command.DueDate);
+                workflow.ReassignAssessment(workflow.Assessment(assessmentId, command.Metadata.ExpectedAssessmentVersion),
+                    command.NewProjectLeaderId, reason, command.DueDate);
                 return [command.NewProjectLeaderId];
             }, cancellationToken);
 
     public Task<Result<ApplicationWorkflowCommandResult>> SetAssessmentDueDateAsync(Guid id, Guid assessmentId, SetApplicationAssessmentDueDateCommand command, CancellationToken cancellationToken = default) =>
-        RunAssessmentAsync(id, assessmentId, command.Metadata, ApplicationWorkflowCapability.SetAssessmentDueDate, (_, assessment, _, _) =>
+        RunAssessmentAsync(id, assessmentId, command.Metadata, ApplicationWorkflowCapability.SetAssessmentDueDate, (workflow, assessment, _, _) =>
         {
-            Required(command.Reason, nameof(command.Reason));
-            assessment.SetDueDate(command.DueDate);
+            workflow.SetAssessmentDueDate(assessment, Required(command.Reason, nameof(command.Reason)), command.DueDate);
             return NobodyToNotify;
         }, cancellationToken);
 
     public Task<Result<ApplicationWorkflowCommandResult>> SubmitRecommendationAsync(Guid id, SubmitApplicationRecommendationCommand command, CancellationToken cancellationToken = default) =>
         RunAsync(id, command.Metadata, ApplicationWorkflowCapability.SubmitRecommendation, (_, workflow, _, now, _) =>
         {
-            Required(command.Summary, nameof(command.Summary));
+            var summary = Required(command.Summary, nameof(command.Summary));
             if (!Enum.IsDefined(command.Outcome))
             {
                 throw Invalid(nameof(command.Outcome), "The outcome is invalid.");
             }
 
-            workflow.SubmitRecommendation(command.Outcome, command.Summary, command.Conditions, command.IncludedAssessmentSubmissionIds,
+            workflow.SubmitRecommendation(command.Outcome, summary, command.Conditions, command.IncludedAssessmentSubmissionIds,
                 command.ExcludedAssignments, command.ExpectedEvidenceVersion, command.ConditionsAcknowledged, now);
             return Task.FromResult(NobodyToNotify);
         }, cancellationToken);
@@ -146,49 +146,50 @@ public sealed class ApplicationWorkflowCommandService(
         RunAsync(id, command.Metadata, ApplicationWorkflowCapability.ReturnForReview, (_, workflow, _, _, _) =>
         {
             workflow.ReturnForReview(Required(command.Reason, nameof(command.Reason)), command.AssessmentIds);
-            return Task.FromResult(Notify(workflow.AssignedHeadOfResearchId));
+            var reopenedLeaders = workflow.Assessments.Where(a => command.AssessmentIds.Contains(a.Id)).Select(a => a.ProjectLeaderId);
+            return Task.FromResult<IReadOnlyCollection<int>>([.. Notify(workflow.AssignedHeadOfResearchId), .. reopenedLeaders]);
         }, cancellationToken);
 
     public Task<Result<ApplicationWorkflowCommandResult>> CreateFollowUpAsync(Guid id, CreateApplicationFollowUpCommand command, CancellationToken cancellationToken = default) =>
         RunAsync(id, command.Metadata, ApplicationWorkflowCapability.CreateFollowUp, async (_, workflow, actorId, now, token) =>
         {
-            Required(command.Question, nameof(command.Question));
+            var question = Required(command.Question, nameof(command.Question));
             if (!await references.IsActiveSicAsync(command.TargetReviewerId, token))
             {
                 throw Invalid(nameof(command.TargetReviewerId), "The target reviewer is not an active SIC employee.");
             }
 
-            var followUp = workflow.CreateFollowUp(actorId, command.Question, command.TargetReviewerId, command.AffectedAssessmentIds, command.NextFollowUpDate);
-            if (!string.IsNullOrWhiteSpace(command.ContactChannel))
+            var contactedAt = string.IsNullOrWhiteSpace(command.ContactChannel) ? (DateTime?)null : RequirePast(command.ContactedAt ?? now, now);
+            var followUp = workflow.CreateFollowUp(actorId, question, command.TargetReviewerId, command.AffectedAssessmentIds, command.NextFollowUpDate);
+            if (contactedAt is not null)
             {
-                var contactedAt = RequirePast(command.ContactedAt ?? now, now);
-                followUp.RecordContact(command.ContactChannel, contactedAt, command.ContactReference ?? string.Empty, command.NextFollowUpDate);
+                followUp.RecordContact(command.ContactChannel!.Trim(), contactedAt.Value, command.ContactReference ?? string.Empty, command.NextFollowUpDate);
             }
 
             return [command.TargetReviewerId];
         }, cancellationToken);
 
     public Task<Result<ApplicationWorkflowCommandResult>> RecordFollowUpContactAsync(Guid id, Guid followUpId, RecordApplicationFollowUpContactCommand command, CancellationToken cancellationToken = default) =>
-        RunAsync(id, command.Metadata, ApplicationWorkflowCapability.RecordFollowUpContact, (_, workflow, _, now, _) =>
+        RunAsync(id, command.Metadata, ApplicationWorkflowCapability.RecordFollowUpContact, (_, workflow, actorId, now, _) =>
         {
-            Required(command.Channel, nameof(command.Channel));
+            var channel = Required(command.Channel, nameof(command.Channel));
             RequirePast(command.ContactedAt, now);
             if (command.NextFollowUpDate.Date < command.ContactedAt.Date)
             {
                 throw Invalid(nameof(command.NextFollowUpDate), "The next follow-up date must be on or after the contact date.");
             }
 
-            workflow.FollowUp(followUpId, command.ExpectedFollowUpVersion)
-                .RecordContact(command.Channel, command.ContactedAt, command.ContactReference, command.NextFollowUpDate);
+            Coordinated(workflow, followUpId, command.ExpectedFollowUpVersion, actorId)
+                .RecordContact(channel, command.ContactedAt, command.ContactReference, command.NextFollowUpDate);
             return Task.FromResult(NobodyToNotify);
         }, cancellationToken);
 
     public Task<Result<ApplicationWorkflowCommandResult>> RecordFollowUpReceiptAsync(Guid id, Guid followUpId, RecordApplicationFollowUpReceiptCommand command, CancellationToken cancellationToken = default) =>
-        RunAsync(id, command.Metadata, ApplicationWorkflowCapability.RecordFollowUpReceipt, (_, workflow, _, now, _) =>
+        RunAsync(id, command.Metadata, ApplicationWorkflowCapability.RecordFollowUpReceipt, (_, workflow, actorId, now, _) =>
         {
-            Required(command.Channel, nameof(command.Channel));
-            var followUp = workflow.FollowUp(followUpId, command.ExpectedFollowUpVersion);
-            workflow.RecordFollowUpReceipt(followUp, command.Channel, RequirePast(command.ContactedAt, now), command.ContactReference,
+            var channel = Required(command.Channel, nameof(command.Channel));
+            var followUp = Coordinated(workflow, followUpId, command.ExpectedFollowUpVersion, actorId);
+            workflow.RecordFollowUpReceipt(followUp, channel, RequirePast(command.ContactedAt, now), command.ContactReference,
                 command.ReceiptNote, command.InternalAttachmentIds);
             return Task.FromResult<IReadOnlyCollection<int>>([followUp.TargetReviewerEmployeeId]);
         }, cancellationToken);
@@ -202,9 +203,9 @@ public sealed class ApplicationWorkflowCommandService(
         }, cancellationToken);
 
     public Task<Result<ApplicationWorkflowCommandResult>> CancelFollowUpAsync(Guid id, Guid followUpId, CancelApplicationFollowUpCommand command, CancellationToken cancellationToken = default) =>
-        RunAsync(id, command.Metadata, ApplicationWorkflowCapability.CancelFollowUp, (_, workflow, _, _, _) =>
+        RunAsync(id, command.Metadata, ApplicationWorkflowCapability.CancelFollowUp, (_, workflow, actorId, _, _) =>
         {
-            workflow.FollowUp(followUpId, command.ExpectedFollowUpVersion).Cancel(command.Reason);
+            Coordinated(workflow, followUpId, command.ExpectedFollowUpVersion, actorId).Cancel(command.Reason);
             return Task.FromResult(NobodyToNotify);
         }, cancellationToken);
 
@@ -343,6 +344,15 @@ public sealed class ApplicationWorkflowCommandService(
         {
             throw Invalid(field, "The project leader is not in the head of research's group.");
         }
+    }
+
+    /// <summary>The follow-up, when the actor coordinates it: the capability allows these actions to any coordinator.</summary>
+    private static ApplicationFollowUp Coordinated(ApplicationInternalWorkflow workflow, Guid followUpId, int expectedVersion, int actorId)
+    {
+        var followUp = workflow.FollowUp(followUpId, expectedVersion);
+        return followUp.CoordinatorEmployeeId == actorId
+            ? followUp
+            : throw new Refusal(new ResultFailure.ForbiddenFailure("Only the follow-up's coordinator can do this."));
     }
 
     private static IReadOnlyCollection<int> Notify(int? employeeId) => employeeId is int id ? [id] : NobodyToNotify;
