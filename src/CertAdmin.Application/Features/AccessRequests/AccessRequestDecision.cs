@@ -12,4 +12,11 @@ public sealed record AccessRequestDecision(
 /// <summary>
 /// A company the target person is linked to; the caller's queries fill it.
 /// </summary>
-public class AccessRequestCompanyLinkDto;
+public class AccessRequestCompanyLinkDto
+{
+    public int CompanyId { get; set; }
+
+    public string CompanyName { get; set; } = string.Empty;
+
+    public string? CompanyOrgNumber { get; set; }
+}

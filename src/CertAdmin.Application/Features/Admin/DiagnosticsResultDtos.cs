@@ -7,11 +7,27 @@ public class ApprovalDiagnosticsResultDto
     public List<ApprovalDiagnosticsWarningDto> Warnings { get; set; } = new();
 }
 
-/// <summary>A finding of the diagnostics queries; the caller's queries fill it.</summary>
-public class ApprovalDiagnosticsWarningDto;
+/// <summary>A finding of the diagnostics queries, as an integrity issue row names one; the caller's queries fill it.</summary>
+public class ApprovalDiagnosticsWarningDto
+{
+    public string IssueType { get; set; } = string.Empty;
+    public string Title { get; set; } = string.Empty;
+    public string? Detail { get; set; }
+}
 
-/// <summary>The person found by a person lookup; the caller's queries fill it.</summary>
-public class PersonDiagnosticsSummaryDto;
+/// <summary>The person found by a person lookup, with how much uses them; the caller's queries fill it.</summary>
+public class PersonDiagnosticsSummaryDto
+{
+    public int PersonId { get; set; }
+    public string Name { get; set; } = string.Empty;
+    public string? Email { get; set; }
+    public string? Discriminator { get; set; }
+
+    public int ApprovalUsageCount { get; set; }
+    public int HolderContactUsageCount { get; set; }
+    public int CompanyLinkCount { get; set; }
+    public int HolderContactMismatchCount { get; set; }
+}
 
 public class IdentifierDiagnosticsResultDto
 {

@@ -151,8 +151,16 @@ public sealed class ApplicationPrefillSource
     public string? DisciplineName { get; set; }
 }
 
-/// <summary>The company an application's applicant resolves to; the caller's query fills it.</summary>
-public sealed class ApplicationCompanyResolution;
+/// <summary>
+/// The company an application's applicant resolves to, by its id or organization number; the caller's query fills
+/// it. No company id when none was found.
+/// </summary>
+public sealed class ApplicationCompanyResolution
+{
+    public int? CompanyId { get; set; }
+    public string? CompanyName { get; set; }
+    public string? OrgNumber { get; set; }
+}
 
 /// <summary>An approval prefill: the application's data with its company and discipline resolved.</summary>
 public sealed record ApplicationApprovalPrefillDto(

@@ -99,8 +99,21 @@ public sealed record ProjectLeaderRevisionListPageData(
     List<ProjectLeaderRevisionApprovalTypeCount> ApprovalTypeCounts,
     int TotalCount);
 
-/// <summary>Something that happened on the project leader's approvals; the caller's query fills it.</summary>
+/// <summary>
+/// Something that happened on the project leader's approvals: which approval, what happened, when and by whom;
+/// the caller's query fills it.
+/// </summary>
 public sealed class ProjectLeaderRecentActivityRow
 {
     public ProjectLeaderRecentActivityContext Context { get; set; }
+
+    public int ApprovalId { get; set; }
+
+    public string ApprovalNumber { get; set; } = string.Empty;
+
+    public string Action { get; set; } = string.Empty;
+
+    public DateTime CreatedDate { get; set; }
+
+    public string? ChangedByDisplayName { get; set; }
 }

@@ -1,10 +1,16 @@
 using System.ComponentModel.DataAnnotations;
 using CertAdmin.Application.Common.ListPages;
+using CertAdmin.Application.Features.Lookup;
 
 namespace CertAdmin.Application.Features.PersonApprovals;
 
 /// <summary>A scope of a person approval; the caller's queries fill it.</summary>
-public class PersonApprovalScopeDto;
+public class PersonApprovalScopeDto
+{
+    public int PersonApprovalId { get; set; }
+    public int ScopeId { get; set; }
+    public ScopeDto? Scope { get; set; }
+}
 
 /// <summary>A row of the person-approval list; the caller's queries fill it.</summary>
 public class PersonApprovalListDto;

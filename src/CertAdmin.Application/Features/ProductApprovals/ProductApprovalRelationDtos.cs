@@ -10,13 +10,41 @@ public class ProductGroupDto
     public int? ParentId { get; set; }
 }
 
-public class ProductDto;
+public class ProductDto
+{
+    public int Id { get; set; }
 
-public class ProductStandardDto;
+    public string Name { get; set; } = string.Empty;
 
-public class CprGroupDto;
+    public string? EnName { get; set; }
 
-public class ControlProjectDto;
+    /// <summary>The product's manufacturers.</summary>
+    public List<int> CompanyIds { get; set; } = [];
+}
+
+public class ProductStandardDto
+{
+    public int Id { get; set; }
+
+    public string Name { get; set; } = string.Empty;
+}
+
+public class CprGroupDto
+{
+    public int Id { get; set; }
+
+    public string Name { get; set; } = string.Empty;
+}
+
+/// <summary>The project that controls the approval.</summary>
+public class ControlProjectDto
+{
+    public int Id { get; set; }
+
+    public string Number { get; set; } = string.Empty;
+
+    public string? Name { get; set; }
+}
 
 public class GtinDto
 {

@@ -121,8 +121,15 @@ public sealed record ApplicationRecommendationDto(int Version, ApplicationResear
 
 public sealed record ApplicationWorkflowFollowUpDto(Guid Id, int CoordinatorEmployeeId, int TargetReviewerEmployeeId, ApplicationFollowUpState State);
 
-public sealed class ApplicationInternalAttachmentDto;
+/// <summary>An internal working file registered on a follow-up.</summary>
+public sealed record ApplicationInternalAttachmentDto(
+    Guid AttachmentId, Guid FollowUpId, string OriginalFileName, string ContentType, long SizeBytes, string SourceDescription);
 
-public sealed class ApplicationInternalWorkflowEventDto;
+/// <summary>A carried-out workflow command: what was done, by whom, when, and the reason or comment given.</summary>
+public sealed record ApplicationInternalWorkflowEventDto(
+    long Id, ApplicationWorkflowCapability Action, int ActorEmployeeId, string ActorName, string? Comment, DateTime CreatedAt);
 
-public sealed class ApplicationWorkflowQueueItemDto;
+/// <summary>A row of the workflow queue: the application, its stage, and the reader's task on it with its due date.</summary>
+public sealed record ApplicationWorkflowQueueItemDto(
+    Guid ApplicationId, string SubmissionNumber, string? CompanyName, string? ProductName, ApplicationInternalWorkflowStage Stage,
+    ApplicationWorkflowTaskState? TaskState, DateTime? DueDate);

@@ -57,5 +57,23 @@ public class ApprovalControlListPageParams : ApprovalControlFilter
     public ListPageSortDirection SortDirection { get; set; }
 }
 
-/// <summary>The counts of the approval-control issues; the caller's query fills it.</summary>
-public sealed class ApprovalControlSummaryDto;
+/// <summary>
+/// The counts of the approval-control issues, one for each <see cref="ApprovalControlIssueFilter"/>; the caller's
+/// query fills it.
+/// </summary>
+public sealed class ApprovalControlSummaryDto
+{
+    public int TotalCount { get; set; }
+
+    public int UnresolvedCount { get; set; }
+
+    public int DirectAssigneesOnlyCount { get; set; }
+
+    public int ExcludedCount { get; set; }
+
+    public int DirectWithoutAssigneeCount { get; set; }
+
+    public int FormerEmployeeRelationCount { get; set; }
+
+    public int CrossResearchGroupCount { get; set; }
+}
