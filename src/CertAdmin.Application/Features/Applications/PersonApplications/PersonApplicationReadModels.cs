@@ -29,9 +29,9 @@ public sealed record PersonApplicationDetailDto(
     IReadOnlyList<PersonApplicationCapability> Capabilities);
 
 /// <summary>The caller's query fills the page DTOs and the snapshot parts below.</summary>
-public sealed class PersonApplicationQueuePageDto
+public class PersonApplicationPageDto<TItem>
 {
-    public List<PersonApplicationQueueItemDto> Items { get; set; } = [];
+    public List<TItem> Items { get; set; } = [];
 
     public int TotalCount { get; set; }
 
@@ -39,6 +39,8 @@ public sealed class PersonApplicationQueuePageDto
 
     public int Take { get; set; }
 }
+
+public sealed class PersonApplicationQueuePageDto : PersonApplicationPageDto<PersonApplicationQueueItemDto>;
 
 /// <summary>A row of the person-application queue: the columns it sorts by and its stage.</summary>
 public sealed class PersonApplicationQueueItemDto
@@ -61,16 +63,7 @@ public sealed class PersonApplicationQueueItemDto
 }
 
 /// <summary>A page of a person application's workflow events.</summary>
-public sealed class PersonApplicationHistoryPageDto
-{
-    public List<ApplicationWorkflowEventDto> Items { get; set; } = [];
-
-    public int TotalCount { get; set; }
-
-    public int Skip { get; set; }
-
-    public int Take { get; set; }
-}
+public sealed class PersonApplicationHistoryPageDto : PersonApplicationPageDto<ApplicationWorkflowEventDto>;
 
 /// <summary>A certified person that an application can be handed to; only one with an active company can take it.</summary>
 public sealed class PersonApplicationCertifiedPersonDto
