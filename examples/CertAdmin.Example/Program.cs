@@ -40,7 +40,7 @@ internal sealed class InMemorySearchWords : ISearchWordQuery, ISearchWordReposit
 
     public Task<SearchWordDto> CreateAsync(string searchWord, CancellationToken cancellationToken)
     {
-        var word = new SearchWordDto { Id = words.Count + 1, SingleWord = searchWord };
+        var word = new SearchWordDto { Id = (words.Max(w => w.Id) ?? 0) + 1, SingleWord = searchWord };
         words.Add(word);
         return Task.FromResult(word);
     }

@@ -35,46 +35,61 @@ public sealed class FileUploadService(
 
         var uploadedFiles = new List<UploadedFile>(files.Count);
 
-        for (var index = 0; index < files.Count; index++)
+        try
         {
-            var file = files[index];
-
-            if (!storageProvider.IsConfigured)
+            for (var index = 0; index < files.Count; index++)
             {
+                var file = files[index];
+
+                if (!storageProvider.IsConfigured)
+                {
+                    uploadedFiles.Add(
+                        new UploadedFile(
+                            file.FileName,
+                            file.ContentType,
+                            null,
+                            await ReadAllBytesAsync(file.Content, cancellationToken)
+                        )
+                    );
+                    continue;
+                }
+
+                var key = storageKeyFactory(index, file);
+                var storedKey = await storageProvider.UploadAsync(
+                    file.Content,
+                    key,
+                    file.ContentType,
+                    metadataFactory(index, file),
+                    cancellationToken
+                );
+
                 uploadedFiles.Add(
                     new UploadedFile(
                         file.FileName,
                         file.ContentType,
-                        null,
-                        await ReadAllBytesAsync(file.Content, cancellationToken)
+                        storedKey,
+                        null
                     )
                 );
-                continue;
             }
 
-            var key = storageKeyFactory(index, file);
-            var storedKey = await storageProvider.UploadAsync(
-                file.Content,
-                key,
-                file.ContentType,
-                metadataFactory(index, file),
+            return await unitOfWork.ExecuteInTransactionAsync(
+                transactionCancellationToken => commitMetadata(uploadedFiles, transactionCancellationToken),
                 cancellationToken
             );
-
-            uploadedFiles.Add(
-                new UploadedFile(
-                    file.FileName,
-                    file.ContentType,
-                    storedKey,
-                    null
-                )
-            );
         }
+        catch
+        {
+            foreach (var uploaded in uploadedFiles)
+            {
+                if (uploaded.StorageKey is not null)
+                {
+                    await storageProvider.DeleteIfExistsAsync(uploaded.StorageKey, CancellationToken.None);
+                }
+            }
 
-        return await unitOfWork.ExecuteInTransactionAsync(
-            transactionCancellationToken => commitMetadata(uploadedFiles, transactionCancellationToken),
-            cancellationToken
-        );
+            throw;
+        }
     }
 
     private static async Task<byte[]> ReadAllBytesAsync(

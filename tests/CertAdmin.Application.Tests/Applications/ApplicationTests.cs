@@ -83,6 +83,20 @@ public class ApplicationTests
     }
 
     [Fact]
+    public void Every_stage_the_stage_policy_derives_has_a_label()
+    {
+        Assert.Equal(["Utkast", "Innsendt", "Utstedt", "Vedtak", "Kansellert", "Arkivert"], new[]
+        {
+            ApplicationProcessingStagePolicy.Derive(ApplicationStatus.Draft, null, null),
+            ApplicationProcessingStagePolicy.Derive(ApplicationStatus.Submitted, null, null),
+            ApplicationProcessingStagePolicy.Derive(ApplicationStatus.Complete, 1, null),
+            ApplicationProcessingStagePolicy.Derive(ApplicationStatus.Complete, 2, null),
+            ApplicationProcessingStagePolicy.Derive(ApplicationStatus.Cancelled, null, null),
+            ApplicationProcessingStagePolicy.Derive(ApplicationStatus.Draft, null, DateTime.UtcNow)
+        }.Select(ApplicationLabels.Stage));
+    }
+
+    [Fact]
     public async Task A_status_change_follows_the_allowed_transitions()
     {
         var facts = ports.Add<IApplicationSubmissionMutationFacts>();

@@ -21,6 +21,11 @@ public static class ApplicationLabels
         ApplicationProcessingStage.Completed => "Ferdig",
         ApplicationProcessingStage.Rejected => "Avvist",
         ApplicationProcessingStage.Archived => "Arkivert",
+        ApplicationProcessingStage.Draft => "Utkast",
+        ApplicationProcessingStage.Submitted => "Innsendt",
+        ApplicationProcessingStage.Issued => "Utstedt",
+        ApplicationProcessingStage.Decision => "Vedtak",
+        ApplicationProcessingStage.Cancelled => "Kansellert",
         _ => throw new ArgumentOutOfRangeException(nameof(stage), stage, "Unknown application processing stage.")
     };
 }

@@ -146,6 +146,15 @@ public sealed partial class ApplicationSubmissionMutationService
             if (productResult is Result<ApplicationSubmissionDetailDto>.Succeeded productSucceeded)
             {
                 productSucceeded.Value.ProcessedApprovalConflict = conflictWith;
+                LogApplicationSubmissionStatusChanged(_logger, productSucceeded.Value.SubmissionNumber, productSucceeded.Value.Status, productSucceeded.Value.ProcessedApprovalId);
+                if (conflictWith is not null)
+                {
+                    LogApplicationSubmissionLinkedToApprovalAlreadyReferencedBySubmission(
+                        _logger,
+                        productSucceeded.Value.SubmissionNumber,
+                        productSucceeded.Value.ProcessedApprovalId,
+                        conflictWith);
+                }
             }
 
             return productResult;

@@ -127,7 +127,7 @@ internal static class GridViewTemplateMutationBuilder
 
         try
         {
-            _ = JsonDocument.Parse(normalizedPayloadJson);
+            using var payload = JsonDocument.Parse(normalizedPayloadJson);
         }
         catch (JsonException)
         {

@@ -62,6 +62,7 @@ public class PersonApprovalCreateDto
 
     /// <summary>Status id. Must be present.</summary>
     [Required]
+    [JsonRequired]
     public int ApprovalStatusId { get; set; }
 
     public string? StatusChangedBy { get; set; }
@@ -79,5 +80,6 @@ public class PersonApprovalCreateDto
 
     /// <summary>Discipline for the approval. Must be present.</summary>
     [Required]
+    [JsonRequired]
     public int ApprovalDisciplineId { get; set; }
 }

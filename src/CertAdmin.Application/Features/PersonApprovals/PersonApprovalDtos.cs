@@ -1,4 +1,5 @@
 using System.ComponentModel.DataAnnotations;
+using System.Text.Json.Serialization;
 using CertAdmin.Application.Common.ListPages;
 using CertAdmin.Application.Features.Lookup;
 
@@ -86,9 +87,11 @@ public class PersonApprovalUpdateDto
     public string? Accredited { get; set; }
 
     [Required]
+    [JsonRequired]
     public int IssuerId { get; set; }
 
     [Required]
+    [JsonRequired]
     public int ApprovalStatusId { get; set; }
 
     public string? StatusChangedBy { get; set; }
@@ -99,5 +102,6 @@ public class PersonApprovalUpdateDto
     public List<int>? ScopeIds { get; set; }
 
     [Required]
+    [JsonRequired]
     public int ApprovalDisciplineId { get; set; }
 }

@@ -25,6 +25,11 @@ public sealed class ProductApprovalCoverageMutationService(IApprovalCoverageRepo
         ApprovalCoverageUpdateDto dto,
         CancellationToken cancellationToken)
     {
+        if (dto.MainCertificateId == dto.CoveredCertificateId)
+        {
+            return Result.ValidationFailed<ApprovalCoverageDto>("Covered certificates must be different.");
+        }
+
         var coverage = await repository.UpdateAsync(dto, cancellationToken);
         return coverage is not null
             ? Result.Success(coverage)

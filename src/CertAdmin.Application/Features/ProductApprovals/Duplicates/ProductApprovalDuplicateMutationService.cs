@@ -36,6 +36,12 @@ public sealed class ProductApprovalDuplicateMutationService
         ApprovalDuplicateUpdateDto dto,
         CancellationToken cancellationToken)
     {
+        if (dto.MainCertificateId == dto.DuplicateCertificateId)
+        {
+            return Result.ValidationFailed<ApprovalDuplicateDto>(
+                "Duplicate certificates must be different.");
+        }
+
         var duplicate = await repository.UpdateAsync(dto, cancellationToken);
         return duplicate is not null
             ? Result.Success(duplicate)
