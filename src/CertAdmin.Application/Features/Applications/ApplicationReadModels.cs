@@ -3,219 +3,219 @@ using CertAdmin.Domain.Utility;
 
 namespace CertAdmin.Application.Features.Applications;
 
-/// <summary>Ссылка на сохранённый файл заявления</summary>
+/// <summary>A stored file of the application.</summary>
 public sealed record ApplicationFileReference(string StoragePath, string FileName, string ContentType);
 
 /// <summary>
-/// Domain-получатель входящего заявления. Не реализует специализированные контракты.</summary>
+/// The details of an incoming application. The kind-specific data travels in the payload.</summary>
 public class ApplicationSubmissionDetailDto
 {
     /// <summary>Id</summary>
     [Required] public Guid Id { get; set; }
 
-    /// <summary>Номер заявки</summary>
+    /// <summary>The application's number.</summary>
     [Required] public string SubmissionNumber { get; set; }
 
-    /// <summary>Идентификатор типа заявления</summary>
+    /// <summary>The approval type applied for.</summary>
     [Required] public ApprovalTypeId ApprovalTypeId { get; set; }
 
-    /// <summary>Подтип заявления об одобрении физического лица</summary>
+    /// <summary>The person approval subtype a person application applies for.</summary>
     public string? PersonApprovalSubtype { get; set; }
 
-    /// <summary>Lifecycle-статус заявления</summary>
+    /// <summary>The application's lifecycle status.</summary>
     [Required] public ApplicationStatus Status { get; set; }
 
-    /// <summary>Внутренний вид входящего заявления</summary>
+    /// <summary>The kind of application.</summary>
     [Required] public ApplicationKind Kind { get; set; }
 
-    /// <summary>Обработка ведётся как pro-bono или платно</summary>
+    /// <summary>The application's processing stage.</summary>
     [Required] public ApplicationProcessingStage ProcessingStage { get; set; }
 
-    /// <summary>Заявитель — физлицо</summary>
+    /// <summary>The applicant, a person.</summary>
     [Required] public int ApplicantPersonId { get; set; }
 
-    /// <summary>Отображаемое имя заявителя</summary>
+    /// <summary>The applicant's display name.</summary>
     [Required] public string ApplicantName { get; set; }
 
-    /// <summary>Email заявителя</summary>
+    /// <summary>The applicant's e-mail address.</summary>
     public string? ApplicantEmail { get; set; }
 
-    /// <summary>Компания заявителя</summary>
+    /// <summary>The applicant's company.</summary>
     public int? CompanyId { get; set; }
 
-    /// <summary>Название компании заявителя</summary>
+    /// <summary>The name of the applicant's company.</summary>
     public string? CompanyName { get; set; }
 
-    /// <summary>Регистрационный номер компании заявителя</summary>
+    /// <summary>The organisation number of the applicant's company.</summary>
     public string? CompanyOrgNumber { get; set; }
 
-    /// <summary>Время отправки заявления</summary>
+    /// <summary>When the application was submitted.</summary>
     [Required] public DateTime SubmittedAt { get; set; }
 
-    /// <summary>JSON-снимок специализированной payload-модели</summary>
+    /// <summary>The kind-specific payload as JSON.</summary>
     [Required] public string PayloadJson { get; set; }
 
-    /// <summary>Версия схемы PayloadJson</summary>
+    /// <summary>The schema version of PayloadJson.</summary>
     [Required] public int PayloadSchemaVersion { get; set; }
 
-    /// <summary>Путь к подписанному договору-оферте PDF</summary>
+    /// <summary>The path of the signed contract PDF.</summary>
     public string? ContractPdfPath { get; set; }
 
-    /// <summary>ФИО подписанта договора</summary>
+    /// <summary>The name of the person who signed the contract.</summary>
     public string? SignedName { get; set; }
 
-    /// <summary>Дата подписания договора</summary>
+    /// <summary>The date the contract was signed.</summary>
     public DateTime? SignedDate { get; set; }
 
-    /// <summary>Причина отклонения или отзыва заявления</summary>
+    /// <summary>Why the application was rejected or withdrawn.</summary>
     public string? RejectionReason { get; set; }
 
-    /// <summary>Примечание о перенесённом одобрении</summary>
+    /// <summary>A note on the transferred approval.</summary>
     public string? TransferredApprovalNote { get; set; }
 
-    /// <summary>Идентификатор созданного или связанного одобрения</summary>
+    /// <summary>The approval created from the application or linked to it.</summary>
     public int? ProcessedApprovalId { get; set; }
 
-    /// <summary>Номер одобрения projection-таблицы</summary>
+    /// <summary>The number of that approval.</summary>
     public string? ProcessedApprovalNumber { get; set; }
 
-    /// <summary>Название препарата</summary>
+    /// <summary>The product's name.</summary>
     public string? ProductName { get; set; }
 
-    /// <summary>Для препаратов — группы препаратов</summary>
+    /// <summary>The product groups of a product application.</summary>
     [Required] public IReadOnlyList<ApplicationProductGroupDto> ProductGroups { get; set; } = [];
 
-    /// <summary>Руководство к препарату</summary>
+    /// <summary>The guidelines given in the application.</summary>
     public string? Guidelines { get; set; }
 
-    /// <summary>Области специалиста</summary>
+    /// <summary>The specialist areas given in the application.</summary>
     public string? SpecialistAreas { get; set; }
 
-    /// <summary>Начальник отдела исследований и разработок/отдела исследований и разработок, назначенный на заявку</summary>
+    /// <summary>The head of research assigned to the application.</summary>
     public int? AssignedHeadOfResearchId { get; set; }
 
-    /// <summary>Начальник отдела исследований и разработок/отдела исследований и разработок, назначенный на заявку</summary>
+    /// <summary>The name of the head of research assigned to the application.</summary>
     public string? AssignedHeadOfResearchName { get; set; }
 
-    /// <summary>Время назначения начальника отдела исследований и разработок/отдела исследований и разработок</summary>
+    /// <summary>When the head of research was assigned.</summary>
     public DateTime? AssignedAt { get; set; }
 
-    /// <summary>Состояние рассмотрения заявки</summary>
+    /// <summary>The state of the application's review.</summary>
     [Required] public ApplicationSubmissionWorkflowDto Workflow { get; set; } = new();
 
-    /// <summary>Вложения заявления</summary>
+    /// <summary>The application's attachments.</summary>
     [Required] public IReadOnlyList<ApplicationSubmissionAttachmentDto> Attachments { get; set; } = [];
 
-    /// <summary>Время последнего оперативного направления начальнику отдела исследований и разработок</summary>
+    /// <summary>When the application was last forwarded to the head of research.</summary>
     public DateTime? LastForwardedAt { get; set; }
 
-    /// <summary>Дата и время архивации заявки</summary>
+    /// <summary>When the application was archived.</summary>
     public DateTime? ArchivedAt { get; set; }
 
-    /// <summary>Сотрудник РУ, архивировавший заявку</summary>
+    /// <summary>The employee who archived the application.</summary>
     public int? ArchivedByEmployeeId { get; set; }
 
-    /// <summary>Отображаемое имя архивирующего сотрудника</summary>
+    /// <summary>The display name of that employee.</summary>
     public string? ArchivedByEmployeeName { get; set; }
 
-    /// <summary>Текущий воркфлоу одобрения, предотвращающий создание дубля</summary>
+    /// <summary>The other submission that already references the linked approval, reported by the change that links it.</summary>
     public string? ProcessedApprovalConflict { get; set; }
 }
 
 public sealed class ApplicationSubmissionWorkflowDto
 {
-    /// <summary>Текущая стадия внутреннего рассмотрения</summary>
+    /// <summary>The current stage of the internal review.</summary>
     [Required] public ApplicationReviewStage Stage { get; set; }
 
-    /// <summary>Версия для предотвращения конкурентного обновления</summary>
+    /// <summary>The version that guards against concurrent updates.</summary>
     [Required] public int Version { get; set; }
 
-    /// <summary>Начальник отдела исследований и разработок/отдела исследований и разработок, назначенный на заявку</summary>
+    /// <summary>The head of research assigned to the application.</summary>
     public ApplicationAssignedEmployeeDto? AssignedHeadOfResearch { get; set; }
 
-    /// <summary>Руководители проекта, получившие задания на оценку</summary>
+    /// <summary>The project leaders given assessment tasks.</summary>
     [Required] public IReadOnlyList<ApplicationAssignedEmployeeDto> AssignedProjectLeaders { get; set; } = [];
 
-    /// <summary>История перемещений и возвратов</summary>
+    /// <summary>The history of forwards and returns.</summary>
     [Required] public IReadOnlyList<ApplicationWorkflowEventDto> History { get; set; } = [];
 
-    /// <summary>Возможности текущего пользователя на сервере</summary>
+    /// <summary>What the current user may do, as the server decides.</summary>
     [Required] public ApplicationWorkflowCapabilitiesDto Capabilities { get; set; } = new();
 }
 
 public sealed class ApplicationAssignedEmployeeDto
 {
-    /// <summary>Идентификатор сотрудника</summary>
+    /// <summary>The employee's id.</summary>
     [Required] public int EmployeeId { get; set; }
 
-    /// <summary>Отображаемое имя</summary>
+    /// <summary>The display name.</summary>
     [Required] public string Name { get; set; }
 
-    /// <summary>Дата и время назначения сотрудника</summary>
+    /// <summary>When the employee was assigned.</summary>
     public DateTime? AssignedAt { get; set; }
 
 }
 
 public sealed class ApplicationWorkflowEventDto
 {
-    /// <summary>Идентификатор события</summary>
+    /// <summary>The event's id.</summary>
     [Required] public long Id { get; set; }
 
-    /// <summary>Тип действия workflow</summary>
+    /// <summary>The kind of workflow action.</summary>
     [Required] public ApplicationWorkflowEventType Type { get; set; }
 
-    /// <summary>Сотрудник, выполнивший действие</summary>
+    /// <summary>The employee who carried out the action.</summary>
     [Required] public int ActorEmployeeId { get; set; }
 
-    /// <summary>Отображаемое имя сотрудника-инициатора</summary>
+    /// <summary>The display name of that employee.</summary>
     [Required] public string ActorName { get; set; }
 
-    /// <summary>Получатели действия</summary>
+    /// <summary>Whom the action was addressed to.</summary>
     [Required] public ApplicationWorkflowTargetRole TargetRole { get; set; }
 
-    /// <summary>Имена получателей действия</summary>
+    /// <summary>The names of the action's recipients.</summary>
     [Required] public IReadOnlyList<string> RecipientNames { get; set; } = [];
 
-    /// <summary>Сопровождающий действие комментарий</summary>
+    /// <summary>The comment given with the action.</summary>
     public string? Comment { get; set; }
 
-    /// <summary>Дата и время действия</summary>
+    /// <summary>When the action took place.</summary>
     [Required] public DateTime CreatedAt { get; set; }
 }
 
 public sealed class ApplicationWorkflowCapabilitiesDto
 {
-    /// <summary>Может обновить отдел, ответственный подразделение и экспертную задачу</summary>
+    /// <summary>May update the review metadata.</summary>
     [Required] public bool CanEditReviewMetadata { get; set; }
 
-    /// <summary>Может передать начальнику отдела исследований и разработок</summary>
+    /// <summary>May forward the application to the head of research.</summary>
     [Required] public bool CanForwardToHeadOfResearch { get; set; }
 
-    /// <summary>Может назначить нового руководителя проекта</summary>
+    /// <summary>May forward the application to project leaders.</summary>
     [Required] public bool CanForwardToProjectLeaders { get; set; }
 
-    /// <summary>Может вернуть обратно в отдел специалистов</summary>
+    /// <summary>May return the application to SIC.</summary>
     [Required] public bool CanReturnToSic { get; set; }
 
-    /// <summary>Может вернуть сводное заключение начальнику отдела исследований и разработок</summary>
+    /// <summary>May return the application to the head of research.</summary>
     [Required] public bool CanReturnToHeadOfResearch { get; set; }
 
-    /// <summary>Может отклонить необратимо</summary>
+    /// <summary>May reject the application; a rejection is final.</summary>
     [Required] public bool CanReject { get; set; }
 
-    /// <summary>Может архивировать заявку</summary>
+    /// <summary>May archive the application.</summary>
     [Required] public bool CanArchive { get; set; }
 
-    /// <summary>Может восстановить заявку из архива в предыдущую этапную колонку</summary>
+    /// <summary>May restore the application from the archive to the stage it had.</summary>
     [Required] public bool CanRestore { get; set; }
 
-    /// <summary>Может создать одобрение</summary>
+    /// <summary>May create an approval.</summary>
     [Required] public bool CanCreateApproval { get; set; }
 
-    /// <summary>Может связать существующее одобрение</summary>
+    /// <summary>May link an existing approval.</summary>
     [Required] public bool CanLinkApproval { get; set; }
 
-    /// <summary>Может отменить связку одобрения</summary>
+    /// <summary>May unlink the approval.</summary>
     [Required] public bool CanUnlinkApproval { get; set; }
 }
 
@@ -230,100 +230,100 @@ public class ApplicationSubmissionListItemDto
     /// <summary>Id</summary>
     [Required] public Guid Id { get; set; }
 
-    /// <summary>Номер заявки</summary>
+    /// <summary>The application's number.</summary>
     [Required] public string SubmissionNumber { get; set; }
 
-    /// <summary>Идентификатор типа заявления</summary>
+    /// <summary>The approval type applied for.</summary>
     [Required] public ApprovalTypeId ApprovalTypeId { get; set; }
 
-    /// <summary>Подтип заявления об одобрении физического лица</summary>
+    /// <summary>The person approval subtype a person application applies for.</summary>
     public string? PersonApprovalSubtype { get; set; }
 
-    /// <summary>Lifecycle-статус заявления</summary>
+    /// <summary>The application's lifecycle status.</summary>
     [Required] public ApplicationStatus Status { get; set; }
 
-    /// <summary>Внутренний вид входящего заявления</summary>
+    /// <summary>The kind of application.</summary>
     [Required] public ApplicationKind Kind { get; set; }
 
-    /// <summary>Обработка ведётся как pro-bono или платно</summary>
+    /// <summary>The application's processing stage.</summary>
     [Required] public ApplicationProcessingStage ProcessingStage { get; set; }
 
-    /// <summary>Стадия внутреннего рассмотрения заявления</summary>
+    /// <summary>The stage of the internal review.</summary>
     [Required] public ApplicationReviewStage ReviewStage { get; set; }
 
-    /// <summary>Заявитель — физлицо</summary>
+    /// <summary>The applicant, a person.</summary>
     [Required] public int ApplicantPersonId { get; set; }
 
-    /// <summary>Отображаемое имя заявителя</summary>
+    /// <summary>The applicant's display name.</summary>
     [Required] public string ApplicantName { get; set; }
 
-    /// <summary>Email заявителя</summary>
+    /// <summary>The applicant's e-mail address.</summary>
     public string? ApplicantEmail { get; set; }
 
-    /// <summary>Компания заявителя</summary>
+    /// <summary>The applicant's company.</summary>
     public int? CompanyId { get; set; }
-    /// <summary>Название компании заявителя</summary>
+    /// <summary>The name of the applicant's company.</summary>
     public string? CompanyName { get; set; }
 
-    /// <summary>Время отправки заявления</summary>
+    /// <summary>When the application was submitted.</summary>
     [Required] public DateTime SubmittedAt { get; set; }
 
-    /// <summary>Количество вложений</summary>
+    /// <summary>The number of attachments.</summary>
     [Required] public int AttachmentCount { get; set; }
 
-    /// <summary>Идентификатор созданного или связанного одобрения</summary>
+    /// <summary>The approval created from the application or linked to it.</summary>
     public int? ProcessedApprovalId { get; set; }
 
-    /// <summary>Номер одобрения projection-таблицы</summary>
+    /// <summary>The number of that approval.</summary>
     public string? ProcessedApprovalNumber { get; set; }
 
-    /// <summary>Примечание о перенесённом одобрении</summary>
+    /// <summary>A note on the transferred approval.</summary>
     public string? TransferredApprovalNote { get; set; }
 
-    /// <summary>Название препарата</summary>
+    /// <summary>The product's name.</summary>
     public string? ProductName { get; set; }
-    /// <summary>Для препаратов — группы препаратов</summary>
+    /// <summary>The product groups of a product application.</summary>
     [Required] public IReadOnlyList<ApplicationProductGroupDto> ProductGroups { get; set; } = [];
 
-    /// <summary>Руководство к препарату</summary>
+    /// <summary>The guidelines given in the application.</summary>
     public string? Guidelines { get; set; }
 
-    /// <summary>Области специалиста</summary>
+    /// <summary>The specialist areas given in the application.</summary>
     public string? SpecialistAreas { get; set; }
 
-    /// <summary>Начальник отдела исследований и разработок/отдела исследований и разработок, назначенный на заявку</summary>
+    /// <summary>The head of research assigned to the application.</summary>
     public int? AssignedHeadOfResearchId { get; set; }
-    /// <summary>Начальник отдела исследований и разработок/отдела исследований и разработок, назначенный на заявку</summary>
+    /// <summary>The name of the head of research assigned to the application.</summary>
     public string? AssignedHeadOfResearchName { get; set; }
 
-    /// <summary>Количество назначенных руководителей проекта</summary>
+    /// <summary>The number of project leaders assigned.</summary>
     [Required] public int AssignedProjectLeaderCount { get; set; }
 
-    /// <summary>Время назначения начальника отдела исследований и разработок</summary>
+    /// <summary>When the head of research was assigned.</summary>
     public DateTime? AssignedAt { get; set; }
 
-    /// <summary>Тип последнего workflow-действия.</summary>
+    /// <summary>The kind of the latest workflow action.</summary>
     public ApplicationWorkflowEventType? LastWorkflowEventType { get; set; }
 
-    /// <summary>Комментарий, переданный при создании/оперативной смене workflow-действия.</summary>
+    /// <summary>The comment given with the latest workflow action.</summary>
     public string? LatestWorkflowComment { get; set; }
 
-    /// <summary>Время выполнения последнего workflow-действия.</summary>
+    /// <summary>When the latest workflow action took place.</summary>
     public DateTime? WorkflowUpdatedAt { get; set; }
 
-    /// <summary>Имена назначенных руководителей проекта</summary>
+    /// <summary>The names of the assigned project leaders.</summary>
     [Required] public IReadOnlyList<string> AssignedProjectLeaderNames { get; set; } = [];
 
-    /// <summary>Время последнего оперативного направления начальнику отдела исследований и разработок</summary>
+    /// <summary>When the application was last forwarded to the head of research.</summary>
     public DateTime? LastForwardedAt { get; set; }
 
-    /// <summary>Дата и время архивации заявки</summary>
+    /// <summary>When the application was archived.</summary>
     public DateTime? ArchivedAt { get; set; }
 
-    /// <summary>Сотрудник РУ, архивировавший заявку</summary>
+    /// <summary>The employee who archived the application.</summary>
     public int? ArchivedByEmployeeId { get; set; }
 
-    /// <summary>Отображаемое имя архивирующего сотрудника</summary>
+    /// <summary>The display name of that employee.</summary>
     public string? ArchivedByEmployeeName { get; set; }
 }
 
@@ -336,16 +336,16 @@ public class ApplicationSubmissionListParams
 
     public ApplicationStatus? Status { get; set; }
 
-    /// <summary>Вид конкретной заявки.</summary>
+    /// <summary>Only applications of this kind.</summary>
     public ApplicationKind? Kind { get; set; }
 
-    /// <summary>Обработка ведётся как pro-bono или платно</summary>
+    /// <summary>Only applications in this processing stage.</summary>
     public ApplicationProcessingStage? Stage { get; set; }
 
-    /// <summary>Стадия внутреннего рассмотрения заявления</summary>
+    /// <summary>Only applications in this review stage.</summary>
     public ApplicationReviewStage? ReviewStage { get; set; }
 
-    /// <summary>Только возвращённые заявления</summary>
+    /// <summary>Only returned applications.</summary>
     public bool ReturnedOnly { get; set; }
 
     public ApprovalTypeId? ApprovalTypeId { get; set; }
@@ -369,9 +369,9 @@ public class ApplicationSubmissionListParams
 
 public class ApplicationSubmissionListResultDto
 {
-    /// <summary>Всего заявлений</summary>
+    /// <summary>The number of applications in all.</summary>
     [Required] public int Total { get; set; }
 
-    /// <summary>Лист заявлений</summary>
+    /// <summary>The applications on this page.</summary>
     [Required] public IReadOnlyList<ApplicationSubmissionListItemDto> Items { get; set; } = [];
 }

@@ -3,7 +3,7 @@ using CertAdmin.Domain.Utility;
 namespace CertAdmin.Application.Features.Dashboard;
 
 /// <summary>
-/// 심사원 홈 대시보드 집계 — 리스트/셸 홈과 분리된 읽기 전용 DTO.
+/// The figures of the SIC home dashboard: a read-only DTO apart from the list pages.
 /// </summary>
 public sealed record SicDashboardHomeData(
     int ExpiringSoonCount,
