@@ -17,7 +17,7 @@ public sealed class LatestPublishedApprovalReadService
     }
 
     public async Task<List<LatestPublishedRevisionDto>> GetLatestPublishedRevisionsAsync(
-        int limit = 100,
+        int limit = LatestPublishedApprovalParams.DefaultLimit,
         CancellationToken cancellationToken = default)
     {
         var result = await GetLatestPublishedRevisionsResultAsync(limit, cancellationToken);
@@ -25,7 +25,7 @@ public sealed class LatestPublishedApprovalReadService
     }
 
     public async Task<Result<List<LatestPublishedRevisionDto>>> GetLatestPublishedRevisionsResultAsync(
-        int limit = 100,
+        int limit = LatestPublishedApprovalParams.DefaultLimit,
         CancellationToken cancellationToken = default)
     {
         var scope = await DashboardReportScopeResolver.ResolveAsync(_currentEmployeeResolver, cancellationToken);
@@ -44,7 +44,7 @@ public sealed class LatestPublishedApprovalReadService
     }
 
     public async Task<List<LatestPublishedNewIssueDto>> GetLatestPublishedNewIssuesAsync(
-        int limit = 100,
+        int limit = LatestPublishedApprovalParams.DefaultLimit,
         CancellationToken cancellationToken = default)
     {
         var result = await GetLatestPublishedNewIssuesResultAsync(limit, cancellationToken);
@@ -52,7 +52,7 @@ public sealed class LatestPublishedApprovalReadService
     }
 
     public async Task<Result<List<LatestPublishedNewIssueDto>>> GetLatestPublishedNewIssuesResultAsync(
-        int limit = 100,
+        int limit = LatestPublishedApprovalParams.DefaultLimit,
         CancellationToken cancellationToken = default)
     {
         var scope = await DashboardReportScopeResolver.ResolveAsync(_currentEmployeeResolver, cancellationToken);

@@ -2,7 +2,6 @@ using CertAdmin.Domain.Entities;
 using CertAdmin.Domain.Utility;
 using Microsoft.Extensions.DependencyInjection;
 
-#nullable enable
 namespace CertAdmin.Application.Features.Applications.Workflow;
 
 public sealed record ApplicationWorkflowQueueQuery(
