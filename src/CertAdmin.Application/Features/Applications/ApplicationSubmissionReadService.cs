@@ -74,22 +74,22 @@ public sealed class ApplicationSubmissionReadService
     {
         var errors = new Dictionary<string, string[]>(StringComparer.Ordinal);
 
-        if (request.Skip < 0)
+        if (request.Skip < ApplicationSubmissionListParams.MinSkip)
         {
             errors[nameof(ApplicationSubmissionListParams.Skip)] =
-                [$"{nameof(ApplicationSubmissionListParams.Skip)} must be greater than or equal to {0}."];
+                [$"{nameof(ApplicationSubmissionListParams.Skip)} must be greater than or equal to {ApplicationSubmissionListParams.MinSkip}."];
         }
 
-        if (request.Take is < 1 or > 200)
+        if (request.Take is < ApplicationSubmissionListParams.MinTake or > ApplicationSubmissionListParams.MaxTake)
         {
             errors[nameof(ApplicationSubmissionListParams.Take)] =
-                [$"{nameof(ApplicationSubmissionListParams.Take)} must be between {1} and {200}."];
+                [$"{nameof(ApplicationSubmissionListParams.Take)} must be between {ApplicationSubmissionListParams.MinTake} and {ApplicationSubmissionListParams.MaxTake}."];
         }
 
-        if (request.Search?.Length > 200)
+        if (request.Search?.Length > ApplicationSubmissionListParams.MaxSearchLength)
         {
             errors[nameof(ApplicationSubmissionListParams.Search)] =
-                [$"Search must not exceed {200} characters."];
+                [$"Search must not exceed {ApplicationSubmissionListParams.MaxSearchLength} characters."];
         }
 
         if (request.FromDate is { } fromDate && request.ToDate is { } toDate && fromDate > toDate)
